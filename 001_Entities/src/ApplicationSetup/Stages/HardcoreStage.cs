@@ -1,0 +1,38 @@
+using Extensions;
+using HardcoreMode;
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+namespace ApplicationSetup.Stages
+{
+	[CreateAssetMenu(menuName = "Stage/HardcoreMode")]
+	public class HardcoreStage : ScriptableObject
+	{
+		[ValueDropdown("StageToBuildIndex")]
+		public int buildIndex;
+
+		[AssetList]
+		public HardcoreChallengeData challengeData;
+
+		private static ValueDropdownList<int> StageToBuildIndex()
+		{
+			ValueDropdownList<int> result = new ValueDropdownList<int>();
+			return result;
+		}
+
+		public HardcoreMode.HardcoreScoreData? GetScoreData(Inventory inventory)
+		{
+			int num = inventory.hardcoreStageData.FindIndex((HardcoreMode.HardcoreScoreData data) => data.levelBuildIndex == this.buildIndex);
+			if (num <= -1)
+			{
+				return null;
+			}
+			return inventory.hardcoreStageData[num];
+		}
+
+		public bool IsCompleted(Inventory inventory)
+		{
+			return this.GetScoreData(inventory) != null;
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using HardcoreMode;
+using Sirenix.OdinInspector;
+using System;
+using UnityEngine;
+
+namespace ApplicationSetup.Stages
+{
+	[CreateAssetMenu(menuName = "Stage/HistoryMode")]
+	public class Stage : ScriptableObject
+	{
+		[ValueDropdown("StageToBuildIndex")]
+		public int buildIndex;
+
+		public ClueFile clueFile;
+
+		public bool IsCompleted(Inventory inventory)
+		{
+			return this.GetScoreData(inventory).finished;
+		}
+
+		public StageScoreData GetScoreData(Inventory inventory)
+		{
+			int num = Array.FindIndex<StageScoreData>(inventory.stageData, (StageScoreData data) => data.levelIndex == this.buildIndex);
+			if (num >= 0)
+			{
+				return inventory.stageData[num];
+			}
+			return StageScoreData.GetEmpty(this.buildIndex);
+		}
+
+		private static ValueDropdownList<int> StageToBuildIndex()
+		{
+			ValueDropdownList<int> result = new ValueDropdownList<int>();
+			return result;
+		}
+	}
+}

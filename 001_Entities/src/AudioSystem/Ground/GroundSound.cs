@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace AudioSystem.Ground
+{
+    public class GroundSound : MonoBehaviour
+    {
+        public GroundSoundType soundType;
+        #if UNITY_EDITOR
+        private void Reset()
+        {
+            gameObject.layer = 15;
+            var col = GetComponent<BoxCollider>();
+            if (col == null)
+            {
+                col = gameObject.AddComponent<BoxCollider>();
+            }
+
+            col.size = new Vector3(1, 0, 1);
+        }
+        #endif
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+[CreateAssetMenu]
+public class BuildInfo : ScriptableObject
+{
+	public DateTime buildDate
+	{
+		get
+		{
+			DateTime result;
+			if (DateTime.TryParse(this.buildDateString, out result))
+			{
+				return result;
+			}
+			return new DateTime(2018, 3, 1);
+		}
+		set
+		{
+			this.buildDateString = value.ToString( CultureInfo.InvariantCulture );
+		}
+	}
+
+	[SerializeField]
+	private string buildDateString;
+
+    public string bundleVersion;
+}

@@ -1,0 +1,12 @@
+namespace Entities.Human.Zombie
+{
+    /// <summary>
+    /// Zombie variants; names are single letters as given.
+    /// </summary>
+    public enum ZombieType
+    {
+        A,
+        B,
+        C,
+    }
+}

@@ -1,0 +1,3 @@
+using Zenject;
+
+public class EntityMoveSignal : Signal<EntityMoveSignal, IEntity> { }

@@ -1,0 +1,15 @@
+using System;
+using Belrevex.QuePasa.PowerColector.LevelDesign.Runtime;
+using UniRx;
+using UnityEngine;
+
+namespace Interactables
+{
+    /// <summary>
+    /// A trigger whose effect is exposed as an observable.
+    /// </summary>
+    public abstract class CustomTrigger : MonoBehaviour
+    {
+        public abstract IObservable<Unit> InvokeTrigger();
+    }
+}

@@ -1,0 +1,3 @@
+using Zenject;
+
+public class MenuStateChangedSignal : Signal<MenuStateChangedSignal, Menu, bool> { }

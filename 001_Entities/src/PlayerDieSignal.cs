@@ -1,0 +1,4 @@
+using Entities.Human;
+using Zenject;
+
+public class PlayerDieSignal : Signal<PlayerDieSignal, DeathType> { }

@@ -1,0 +1,3 @@
+using Zenject;
+
+public class PlayerItemUsedSignal : Signal<PlayerItemUsedSignal, PlayerUsedItem> { }

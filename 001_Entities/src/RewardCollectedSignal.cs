@@ -1,0 +1,3 @@
+using Zenject;
+
+public class RewardCollectedSignal : Signal<RewardCollectedSignal> { }

@@ -1,0 +1,39 @@
+using System;
+using SdkIntegration.Store;
+using UniRx;
+using UnityEngine;
+using PurchaseDelegate = SdkIntegration.Store.PurchaseDelegate;
+
+namespace SdkIntegration 
+{
+    public class TenjinIntegration
+    {
+        private const string API_KEY = "YOUR_TENJIN_API_KEY";
+        private BaseTenjin tenjin;
+            
+        public TenjinIntegration(IStore store)
+        {
+            store.OnPurchaseSuccess += Store_OnPurchaseSucess;
+            
+            tenjin = Tenjin.getInstance(API_KEY);
+            tenjin.Connect();
+            
+            Observable.EveryApplicationPause()
+                .Where(isPaused => !isPaused)
+                .Subscribe(_ => tenjin.Connect());
+        }
+
+        private void Store_OnPurchaseSucess(MyProduct myProduct)
+        {
+            tenjin.Transaction (
+                myProduct.id,
+                myProduct.currencyCode,
+                myProduct.quantity,
+                myProduct.unitPrice,
+                myProduct.transactionId,
+                myProduct.receipt,
+                string.Empty
+            );
+        }
+    }
+}

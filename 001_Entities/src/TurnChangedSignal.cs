@@ -1,0 +1,3 @@
+using Zenject;
+
+public class TurnChangedSignal : Signal<TurnChangedSignal, GameManager.Turn> { }
