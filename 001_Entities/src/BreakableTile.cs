@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Collectables;
 using Entities;
 using DG.Tweening;
 using JetBrains.Annotations;
@@ -103,7 +102,7 @@ public class
                 if (isFullyBreaked) {
                     // The final crack is animated one second late. m_breakSteps is already at max,
                     // so the entity falls below at once. AddTo ends the timer with this component.
-                    Observable.Timer(1f).Subscribe(_ => {
+                    Observable.Timer(TimeSpan.FromSeconds(1f)).Subscribe(_ => {
                         AnimateBreakLevel();
                     }).AddTo(this);                    
                 } else {

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 using UnityEngine;
@@ -286,7 +287,7 @@ public class ChapterDisplay : MonoBehaviour
         anim.ResetTrigger("onExit");
     }
 
-    private void OnGameLanguageChange(Language language)
+    private void OnGameLanguageChange(Renbevan.LocalizationTool.Language language)
     {
         preTitleText.text = chapter.indexName;
         titleText.text = chapter.title;

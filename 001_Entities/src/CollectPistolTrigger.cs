@@ -50,7 +50,7 @@ public class CollectPistolTrigger : Interactable
         }
     }
 
-    public override UniRx.IObservable<UniRx.Unit> InteractObservable()
+    public override IObservable<UniRx.Unit> InteractObservable()
     {
         // A second interaction completes at once without touching the inventory again.
         if (alreadyInteracted)

@@ -1,3 +1,4 @@
+using System;
 using AudioSystem;
 using AudioSystemV2;
 using System.Collections;

@@ -232,7 +232,7 @@ public class DragModule : CameraModule
     public event Action<Vector3> OnDragUpdate;
     public event Action<Vector3> OnDragEnd;
 
-    public UniRx.IObservable<Vector3> OnDragBeginAsObservable() => Observable.FromEvent<Vector3>(e => OnDragBegin += e, e => OnDragBegin -= e);
-    public UniRx.IObservable<Vector3> OnDragUpdateObservable() => Observable.FromEvent<Vector3>(e => OnDragUpdate += e, e => OnDragUpdate -= e);
-    public UniRx.IObservable<Vector3> OnDragEndAsObservable() => Observable.FromEvent<Vector3>(e => OnDragEnd += e, e => OnDragEnd -= e);
+    public IObservable<Vector3> OnDragBeginAsObservable() => Observable.FromEvent<Vector3>(e => OnDragBegin += e, e => OnDragBegin -= e);
+    public IObservable<Vector3> OnDragUpdateObservable() => Observable.FromEvent<Vector3>(e => OnDragUpdate += e, e => OnDragUpdate -= e);
+    public IObservable<Vector3> OnDragEndAsObservable() => Observable.FromEvent<Vector3>(e => OnDragEnd += e, e => OnDragEnd -= e);
 }

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using TMPro;
 using DynamicPromotion.Cache;
 using DynamicPromotion.Service;
+using DynamicPromotion.Parse;
 using Zenject;
 using SdkIntegration.Store;
 

@@ -147,9 +147,9 @@ public class EntityIntegrationTest_Base : ZenjectIntegrationTestFixture
 	{
 		return Player_RunAsObservable().StartAsCoroutine();
 	}
-	public UniRx.IObservable<UniRx.Unit> Player_RunAsObservable()
+	public IObservable<UniRx.Unit> Player_RunAsObservable()
 	{
 		// The cast fails at run time if RunWaypointActionsObservable returns another type.
-		return (UniRx.IObservable<UniRx.Unit>)typeof(Player).GetMethod("RunWaypointActionsObservable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, null);
+		return (IObservable<UniRx.Unit>)typeof(Player).GetMethod("RunWaypointActionsObservable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(player, null);
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using Extensions;
 using System.Linq;
 using UniRx;

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cutscene.Timeline;
 using DG.Tweening;
 using Entities.Human;
 using Firebase.Analytics;
-using GameUI;
 using Menus.InGame;
 using Services;
-using Services.Tracking;
-using Services.Tracking.ScoreData;
 using Sirenix.OdinInspector;
 using Sirenix.Utilities;
 using UniRx;
@@ -134,7 +130,7 @@ public class GameManager : MonoBehaviour, IGameManager
         //GameOver
         player.OnDieAsObservable()
             .Do(_ => inventory.life--)
-            .Delay(3.2f)
+            .Delay(TimeSpan.FromSeconds(3.2f))
             .Subscribe(_ =>
             {
                 if (inventory.life > 0)
@@ -456,7 +452,6 @@ public class GameManager : MonoBehaviour, IGameManager
         quitToMainMenuTracker.Quit(QuitReason.Quit, GameMode.History, SceneManager.GetActiveScene().buildIndex);
 
         Time.timeScale = 1f;
-        SceneLoader.LoadScene(2);
     }
 
     public StageScoreData GetStageScoreData()
@@ -483,7 +478,7 @@ public class GameManager : MonoBehaviour, IGameManager
         return new string[0];
     }
 
-    public UniRx.IObservable<Unit> OnInitialCutsceneEndAsObservable()
+    public IObservable<Unit> OnInitialCutsceneEndAsObservable()
     {
         // Take(1) completes after one event, so subscribers react to the first intro end only.
         return Observable.FromEvent(e => OnInitialCutsceneEnd += e, e => OnInitialCutsceneEnd -= e).Take(1);

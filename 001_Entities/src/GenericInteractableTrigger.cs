@@ -8,12 +8,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using Unit = UniRx.Unit;
 using AudioSystem;
-using LevelDesign.Runtime;
-using TEMPCODE;
 using UnityEngine.Serialization;
 using Zenject;
 
-using Interactables.Rope;
 
 /// <summary>
 /// Interaction that runs a UnityEvent, an optional animation, optional audio and an optional
@@ -82,7 +79,7 @@ public class GenericInteractableTrigger : MonoBehaviour, Interactables.IInteract
         InteractObservable().Subscribe();
     }
 
-    public IObservable<Unit> OnInteractedAsObservable { get; private set; }
+    public IObservable<Unit> OnInteractedAsObservable => Observable.FromEvent(e => OnInteracted += e, e => OnInteracted -= e);
 
     public void ShowInteractIcon(bool state)
     {
@@ -140,7 +137,7 @@ public class GenericInteractableTrigger : MonoBehaviour, Interactables.IInteract
                         // later step does the reverse.
                         mainCamera.enabled = !(toggleCamera.enabled = true);
                     })
-                    .Delay(changeCameraDuration)
+                    .Delay(TimeSpan.FromSeconds(changeCameraDuration))
                     .Do(_ => { mainCamera.enabled = !(toggleCamera.enabled = false); })
                     .Subscribe().AddTo(this);
             }

@@ -1,4 +1,3 @@
-using App.Scripts.Singletons;
 using UnityEngine;
 
 [CreateAssetMenu()]

@@ -4,7 +4,6 @@ using DG.Tweening;
 using JetBrains.Annotations;
 using Renbevan.LocalizationTool;
 using Project;
-using Project.Helpers;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using Sirenix.Utilities;
@@ -14,8 +13,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Zenject;
-using Project.Timeline;
-using static Project.Utilities;
 
 public class InGameUI : Menu<InGameUI>
 {

@@ -19,7 +19,7 @@ public abstract class Interactable : Entity, Interactables.IInteractable {
     /// Each subscription adds a handler to the event and removes it when the subscription is
     /// disposed.
     /// </summary>
-    public virtual UniRx.IObservable<Unit> OnPlayerInteractAsObservable() {
+    public virtual IObservable<Unit> OnPlayerInteractAsObservable() {
         return Observable.FromEvent(
             e => OnPlayerInteract += e,
             e => OnPlayerInteract -= e);
@@ -56,5 +56,5 @@ public abstract class Interactable : Entity, Interactables.IInteractable {
     }
 
     public abstract void ShowInteractIcon(bool state);
-    public abstract UniRx.IObservable<Unit> InteractObservable();
+    public abstract IObservable<Unit> InteractObservable();
 }

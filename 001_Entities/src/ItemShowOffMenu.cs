@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UniRx;
-using UniRx.Async;
 using UniRx.Triggers;
 using UnityEngine;
 

@@ -11,4 +11,5 @@ public static class Layers
     public const int player = 8;
     public const int human = 14;
     public const int interactable = 10;
+    public const int Ignore_Raycast = 2;
 }

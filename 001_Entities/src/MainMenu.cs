@@ -4,12 +4,8 @@ using AudioSystem;
 using ApplicationSetup.Stages;
 using DG.Tweening;
 using Facebook.Unity;
-using MoreMountains.NiceVibrations;
 using Renbevan.LocalizationTool;
-using NPBinding.Utility;
 using Services;
-using SkinSystem;
-using UI.Elements;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
@@ -19,7 +15,6 @@ using UnityEngine.UI;
 using Zenject;
 using TMPro;
 using Sirenix.OdinInspector;
-using MoreMountains.NicePersistence;
 using SdkIntegration.Analytics;
 
 public class MainMenu : Menu<MainMenu>
@@ -155,7 +150,7 @@ public class MainMenu : Menu<MainMenu>
         hardcoreModeChanged.AsObservable.Subscribe(isHardcoreMode => bloodCanvas.DOFade(isHardcoreMode ? 1 : 0, 3f))
             .AddTo(this);
 
-        RateMyApp.AskForReview();
+        NPBinding.Utility.RateMyApp.AskForReview();
 
         // Volume is stored as an int, so only 0 (muted) or 1 (full) are possible; the default is
         // 1.
@@ -225,7 +220,7 @@ public class MainMenu : Menu<MainMenu>
         LocalizationService.instance.OnCurrentLanguageChange -= OnCurrentLanguageChange;
     }
 
-    void OnCurrentLanguageChange(Language obj)
+    void OnCurrentLanguageChange(Renbevan.LocalizationTool.Language obj)
     {
         // Rebuilt from the stored numbers because the localized words change with the language.
         currentStageText.text = $"{chaptString} {currentChapter} / {levelString} {currentStage}";

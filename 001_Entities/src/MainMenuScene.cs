@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Renbevan.LocalizationTool;
-using Stores;
 using System;
 using System.Linq;
 using TMPro;

@@ -66,7 +66,7 @@ public abstract class Menu: MonoBehaviour
         /// <summary>
         /// Opens the menu and returns an observable that will complete when the menu closes.
         /// </summary>
-        public static UniRx.IObservable<UniRx.Unit> ShowAsObservable()
+        public static IObservable<UniRx.Unit> ShowAsObservable()
         {
             Open();
             // Open runs first, so instance is read only after the menu has been opened.

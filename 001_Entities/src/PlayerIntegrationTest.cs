@@ -1,9 +1,11 @@
+using System;
 using System.Collections;
 using System.Linq;
 using Interactables;
 using NUnit.Framework;
 using UniRx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.TestTools;
 using Zenject;
 
@@ -130,7 +132,7 @@ public class PlayerIntegrationTest : EntityIntegrationTest_Base
     [UnityTest]
     public IEnumerator DoubleAction_EnemyToNonWalkableInteractable(
         [ValueSource("allEnemiesTypes")] System.Type enemyType,
-        [Range(1, 3)] int distance)
+        [NUnit.Framework.Range(1, 3)] int distance)
     {
         var enemyPrefab = IntegrationTestUtil.FindAssets(enemyType).First();
         var enemy = Container.InstantiatePrefab(enemyPrefab, Vector3.forward * 4, Quaternion.identity, null).GetComponent<IEntity>();

@@ -46,7 +46,7 @@ public class PromoBanner : MonoBehaviour
 		onTimer.Subscribe().AddTo(disposable);
 
 		//CONFIGURA O TIMER NOVAMENTE CASO O USUÁRIO SOLTE O PONTEIRO
-		disposable.AddTo(pointerUp.Subscribe(_ => onTimer.Subscribe().AddTo(disposable)));
+		pointerUp.Subscribe(_ => onTimer.Subscribe().AddTo(disposable)).AddTo(disposable);
 
 	}
 

@@ -1,4 +1,3 @@
-using MaterialUI;
 using Renbevan.LocalizationTool;
 using UniRx;
 using UnityEngine;

@@ -179,6 +179,7 @@ public class Tile : MonoBehaviour {
         Arrow,
         Custom,
         Eye,
+        None,
     }
 
     void SetSpriteSheet(Sprite[] newSpritesheet) {

@@ -41,7 +41,18 @@ public class TileGenerator : MonoBehaviour
             }
         }
     }
+    /// <summary>
+    /// Places a waypointPrefab tile, under this object, on every spot the gizmo draws.
+    /// </summary>
     public void GenerateTiles()
     {
+        var bounds = GetComponent<BoxCollider>().bounds;
+        Vector3 minPos = bounds.min + new Vector3(.5f, 0f, .5f);
+        Vector3 maxPos = bounds.max - new Vector3(.5f, 0f, .5f);
+        Vector3 tileCount = maxPos - minPos + new Vector3(xOffset, 0f, zOffset);
+        for (int i = 0; i < tileCount.x; i++)
+            for (int y = 0; y < tileCount.z; y++)
+                Instantiate(waypointPrefab, new Vector3(Mathf.Lerp(minPos.x, maxPos.x, i / tileCount.x), transform.position.y,
+                    Mathf.Lerp(minPos.z, maxPos.z, y / tileCount.z)), Quaternion.identity, transform);
     }
 }

@@ -7,5 +7,7 @@ public enum ZombieDeathType
     ComboB,
     Stab,
     Pistol,
-    Gas
+    Gas,
+    FallOnHole,
+    GetShot = Pistol
 }

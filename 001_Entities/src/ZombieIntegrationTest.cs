@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Linq;
 using Entities.Human;
@@ -5,6 +6,7 @@ using Interactables;
 using NUnit.Framework;
 using UniRx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.TestTools;
 using Zenject;
 

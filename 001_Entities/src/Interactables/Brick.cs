@@ -1,8 +1,10 @@
+using System;
 using System.Collections;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Object = UnityEngine.Object;
 
 namespace Interactables
 {

@@ -1,5 +1,4 @@
 using System;
-using Belrevex.QuePasa.PowerColector.LevelDesign.Runtime;
 using UniRx;
 using UnityEngine;
 

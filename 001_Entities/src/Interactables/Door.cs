@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Serialization;
 
 using AudioSystem;
-using Belrevex.QuePasa.PowerColector.LevelDesign.Runtime;
 using Zenject;
 
 namespace Interactables

@@ -4,7 +4,6 @@ using AudioSystemV2;
 using DG.Tweening;
 using Entities.Human;
 using Extensions;
-using Misc;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;

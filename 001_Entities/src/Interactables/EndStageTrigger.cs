@@ -1,6 +1,5 @@
 using System;
 using Extensions;
-using NaughtyAttributes;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -15,6 +15,6 @@ namespace Interactables
         event Action OnInteracted;
         void ShowInteractIcon(bool state);
         
-        UniRx.IObservable<Unit> InteractObservable();
+        IObservable<Unit> InteractObservable();
     }
 }

@@ -3,7 +3,6 @@ using AudioSystem;
 using DG.Tweening;
 using Entities.Human;
 using Extensions;
-using Misc;
 using Sirenix.Utilities;
 using UniRx;
 using UnityEngine;

@@ -76,7 +76,7 @@ namespace Interactables
         public bool alreadyInteracted { get; private set; }
         public event Action OnInteracted;
 
-        public IObservable<Unit> OnInteractedAsObservable { get; private set; }
+        public IObservable<Unit> OnInteractedAsObservable => Observable.FromEvent(e => OnInteracted += e, e => OnInteracted -= e);
 
         void Start()
         {

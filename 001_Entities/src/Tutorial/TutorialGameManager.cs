@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using pp.input.dpad;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;
@@ -150,7 +149,7 @@ namespace Tutorial
 
         public void ContinueToMainMenu() { }
 
-        public UniRx.IObservable<Unit> OnInitialCutsceneEndAsObservable()
+        public IObservable<Unit> OnInitialCutsceneEndAsObservable()
         {
             return Observable.Empty<Unit>();
         }

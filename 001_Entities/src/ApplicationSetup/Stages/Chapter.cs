@@ -38,7 +38,7 @@ namespace ApplicationSetup.Stages
 
         public string indexName { get { return LocalizationService.GetString("Generic/chapt") + (index+1); } }
 
-        public int uniqueID { get { return m_chapterUniqueId.GetHashCode(); } }
+        public int uniqueID { get { return m_chapterUniqueId.Aggregate(17, (hash, c) => hash * 31 + c); } }
 
         private string[] GetKeys()
         {

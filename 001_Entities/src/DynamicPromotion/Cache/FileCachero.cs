@@ -149,12 +149,12 @@ namespace DynamicPromotion.Cache
 
 		public string RemoveUnsafeChars (string url)
 		{
-			return Regex.Replace (url, "[\\/\\\\:*9\"<>|?]", "_");
+			return Regex.Replace (url, "[\\/\\\\:*\"<>|?]", "_");
 		}
 
         public bool ExistOnLocalCache(string url)
         {
-            return false;
+            return File.Exists(Path.Combine(SAVE_PATH, RemoveUnsafeChars(url)));
         }
 
 		public bool ExistInMemoryCache(string url)

@@ -21,7 +21,7 @@ namespace Entities.Human
 
         [SerializeField] private GameObject padlockGO;
 
-        [SerializeField] private Animation anim;
+        [SerializeField] private UnityEngine.Animation anim;
         
         Transform IGameIcons.transform => transform;
         

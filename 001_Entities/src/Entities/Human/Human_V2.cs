@@ -126,9 +126,10 @@ namespace Entities.Human
 
         public IObservable<Unit> InteractObservable()
         {
-            Debug.LogException(new NotImplementedException("HumanV2.InteractObservable"));
+            // The player reached this guard unseen and takes it down from behind.
+            if (!isDead) DieBySuffocated();
             
-            return Observable.Empty<Unit>();
+            return Observable.ReturnUnit();
         }
 
         protected override void OnStoreTurnData(Hashtable hashtable)

@@ -1,5 +1,5 @@
 using VoxelBusters.NativePlugins;
-using VoxelBusters.NativePlugins.CloudServices;
+using static VoxelBusters.NativePlugins.CloudServices;
 using System.Collections;
 
 namespace SdkIntegration.CloudSave

@@ -1,3 +1,4 @@
+using System;
 using Firebase.Analytics;
 using Renbevan.LocalizationTool;
 using UniRx;

@@ -1,7 +1,5 @@
 namespace SdkIntegration.Store
 {
-    public delegate void PurchaseDelegate(MyProduct product);
-    
     /// <summary>
     /// A completed store purchase as passed to OnPurchaseSuccess listeners.
     /// </summary>

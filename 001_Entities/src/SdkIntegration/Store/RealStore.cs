@@ -228,26 +228,4 @@ namespace SdkIntegration.Store
             GameMoneyStore.BuyBullet(amount, price, inventory);
         }
     }
-
-    public delegate void PurchaseDelegate (MyProduct product);
-
-    public class MyProduct
-    {
-        public string id;
-        public double unitPrice;
-        public int quantity;
-        public string currencyCode;
-        public string transactionId;
-        public string receipt;
-
-        public MyProduct (string id, double unitPrice, int quantity, string currencyCode, string transactionId, string receipt)
-        {
-            this.id = id;
-            this.unitPrice = unitPrice;
-            this.quantity = quantity;
-            this.currencyCode = currencyCode;
-            this.transactionId = transactionId;
-            this.receipt = receipt;
-        }
-    }
 }

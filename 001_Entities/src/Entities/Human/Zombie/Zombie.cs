@@ -4,7 +4,6 @@ using DG.Tweening;
 using Extensions;
 using Interactables;
 using JetBrains.Annotations;
-using Managers;
 using Sirenix.OdinInspector;
 using UniRx;
 using UniRx.Triggers;
@@ -12,8 +11,6 @@ using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
 
-namespace Entities.Human.Zombie
-{
     [SelectionBase]
     [RequireComponent(typeof(ZombieAnimation))]
     public class Zombie : Human, IInteractable, IEntity, IEnemy
@@ -472,7 +469,7 @@ namespace Entities.Human.Zombie
 
         public void DieByFallOnHole()
         {
-            Debug.LogException(new NotImplementedException("Zombie.FallOnHole"));
+            Die(null, ZombieDeathType.FallOnHole);
         }
 
         private void CheckAndShowIfIsBlocked()
@@ -942,4 +939,3 @@ namespace Entities.Human.Zombie
             Trigger
         }
     }
-}

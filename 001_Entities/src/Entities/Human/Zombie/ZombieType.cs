@@ -1,5 +1,3 @@
-namespace Entities.Human.Zombie
-{
     /// <summary>
     /// Zombie variants; names are single letters as given.
     /// </summary>
@@ -9,4 +7,3 @@ namespace Entities.Human.Zombie
         B,
         C,
     }
-}

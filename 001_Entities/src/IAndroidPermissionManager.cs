@@ -1,0 +1,7 @@
+using System;
+
+public interface IAndroidPermissionManager
+{
+	bool IsPermissionGranted(string permissionName);
+	void RequestPermission(string[] permissions, Action<string> onGranted, Action<string> onDenied);
+}
