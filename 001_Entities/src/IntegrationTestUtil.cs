@@ -12,12 +12,12 @@ public static class IntegrationTestUtil
     public static System.Collections.Generic.IEnumerable<T> FindAssets<T>()
         where T : Object
     {
-        return new T[] {};
+        return Resources.LoadAll<T>(string.Empty);
     }
 
     public static System.Collections.Generic.IEnumerable<Object> FindAssets(System.Type type)
     {
-        return new Object[] {};
+        return Resources.LoadAll(string.Empty, type);
     }
 
     public static Tile GetTilePrefab()

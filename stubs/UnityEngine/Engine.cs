@@ -271,8 +271,8 @@ namespace UnityEngine
         internal static void DestroyAll()
         {
             foreach (var g in s_Objects.Where(g => !g.m_Destroyed && g.transform.m_Parent == null).ToArray()) DestroyNow(g);
-            foreach (var o in s_Others.ToArray()) DestroyNow(o);
-            s_Objects.Clear(); s_Components.Clear(); s_Others.Clear(); s_Pending.Clear(); s_DestroyQueue.Clear();
+            foreach (var o in s_Others.Where(o => !o.m_IsAsset).ToArray()) DestroyNow(o);
+            s_Objects.Clear(); s_Components.Clear(); s_Others.RemoveAll(o => !o.m_IsAsset); s_Pending.Clear(); s_DestroyQueue.Clear();
             s_Sorted = null; s_BatchDepth = 0; s_AssetDepth = 0;
         }
     }

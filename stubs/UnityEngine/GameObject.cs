@@ -75,6 +75,7 @@ namespace UnityEngine
                     var old = transform;
                     var rt = new RectTransform();
                     rt.m_GameObject = this;
+                    rt.m_IsAsset = m_IsAsset;
                     rt.CopyFrom(old);
                     m_Components[0] = rt;
                     return rt;
@@ -83,6 +84,7 @@ namespace UnityEngine
             }
             var c = (Component)Engine.Create(type);
             c.m_GameObject = this;
+            c.m_IsAsset = m_IsAsset;
             if (c is Transform tr) { m_Components.Insert(0, tr); return c; }
             m_Components.Add(c);
             Engine.ComponentAdded(c);

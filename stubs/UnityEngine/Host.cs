@@ -55,7 +55,6 @@ namespace UnityEngine
             Input.Reset();
             Application.s_Focused = true;
             SceneManager.ResetScenes();
-            Resources.Reset();
             Raise(WorldReset);
         }
 

@@ -134,6 +134,5 @@ namespace UnityEngine
             return op;
         }
 
-        internal static void Reset() { s_Cache.Clear(); s_PendingInit.Clear(); }
     }
 }

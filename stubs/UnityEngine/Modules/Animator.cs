@@ -19,10 +19,7 @@ namespace UnityEngine
         internal float time;
         public int fullPathHash => state?.fullPathHash ?? 0;
         public int shortNameHash => state?.nameHash ?? 0;
-        public int tagHash => state?.tagHash ?? 0;
         public float length => state?.length ?? 0f;
-        public bool loop => state?.loop ?? false;
-        public float speed => state?.speed ?? 0f;
         public float normalizedTime => state == null ? 0f : state.length > 0f ? time / state.length : 1f;
         public bool IsName(string name) { var h = Animator.StringToHash(name); return state != null && (h == fullPathHash || h == shortNameHash); }
         public bool IsTag(string tag) => state != null && (state.tag ?? "") == tag;

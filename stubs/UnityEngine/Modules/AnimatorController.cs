@@ -50,7 +50,6 @@ namespace UnityEngine
         public List<AnimatorStateTransition> transitions = new List<AnimatorStateTransition>();
         public int nameHash => Animator.StringToHash(name);
         public int fullPathHash => Animator.StringToHash("Base Layer." + name);
-        public int tagHash => Animator.StringToHash(tag ?? "");
     }
 
     public partial class RuntimeAnimatorController : Object
