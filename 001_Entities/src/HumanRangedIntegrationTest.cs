@@ -15,6 +15,7 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
     [OneTimeSetUp]
     public void Up()
     {
+        prefab = IntegrationTestUtil.GetHumanRangedPrefab();
     }
 
     [SetUp]
@@ -27,7 +28,7 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
 
     void CommonInstall()
     {
-        GameIcons gameIconsPrefab = null;
+        GameIcons gameIconsPrefab = (GameIcons)IntegrationTestUtil.GetGameIconsPrefab();
         PreInstall();
         Container.DeclareSignal<EntityMoveSignal>();
         Container.Bind<GameIcons>().FromComponentInNewPrefab(gameIconsPrefab).AsSingle();

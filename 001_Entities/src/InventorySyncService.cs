@@ -63,11 +63,8 @@ public class InventorySyncService : IInitializable
         try
         {
             // Overwritten in place, so everything that holds the inventory sees the cloud data;
-            // autoSave is kept off meanwhile so the load is not pushed straight back.
-            var autoSave = inventory.autoSave;
-            inventory.autoSave = false;
+            // the fields are written directly, so no setter saves or pushes the load back.
             JsonUtility.FromJsonOverwrite(json, inventory);
-            inventory.autoSave = autoSave;
             PlayerPrefs.SetString(inventory.playerPrefsKey, json);
             PlayerPrefs.SetString(LAST_SAVE_TIME, cloudSave.GetString(LAST_SAVE_TIME));
         }

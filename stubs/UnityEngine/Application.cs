@@ -27,8 +27,6 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string version => "1.0";
-        public static string identifier => "com.example.game";
         public static string persistentDataPath => Host.DataFolder;
         public static string dataPath => Dir("data");
         static string Dir(string n) { var p = Path.Combine(Host.DataFolder, n); Directory.CreateDirectory(p); return p; }

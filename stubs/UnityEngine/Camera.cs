@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-
     public partial class Camera : Behaviour
     {
         float m_Aspect = -1f;
@@ -14,11 +13,7 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public float aspect { get => m_Aspect > 0 ? m_Aspect : pixelWidth / (float)pixelHeight; set => m_Aspect = value; }
-        public int pixelWidth => Math.Max(1, (int)(Screen.width * rect.width));
-        public int pixelHeight => Math.Max(1, (int)(Screen.height * rect.height));
-        public Rect pixelRect => new Rect(Screen.width * rect.x, Screen.height * rect.y, pixelWidth, pixelHeight);
+        public float aspect { get => m_Aspect > 0 ? m_Aspect : Screen.width / (float)Screen.height; set => m_Aspect = value; }
 
         public static Camera main => Engine.FindObjects(typeof(Camera), false).Cast<Camera>()
             .FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
@@ -37,28 +32,26 @@ namespace UnityEngine
         {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             Vector2 he = HalfExtents;
-            if (orthographic) return new Vector3(0.5f + l.x / he.x / 2f, 0.5f + l.y / he.y / 2f, l.z);
-            float z = Math.Abs(l.z) < 1e-6f ? 1e-6f : l.z;
+            float z = orthographic ? 1f : Math.Abs(l.z) < 1e-6f ? 1e-6f : l.z;
             return new Vector3(0.5f + l.x / z / he.x / 2f, 0.5f + l.y / z / he.y / 2f, l.z);
         }
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
             Vector2 he = HalfExtents;
-            float x = (position.x - 0.5f) * 2f * he.x, y = (position.y - 0.5f) * 2f * he.y;
-            Vector3 l = orthographic ? new Vector3(x, y, position.z) : new Vector3(x * position.z, y * position.z, position.z);
-            return transform.position + transform.rotation * l;
+            float x = (position.x - 0.5f) * 2f * he.x, y = (position.y - 0.5f) * 2f * he.y, z = orthographic ? 1f : position.z;
+            return transform.position + transform.rotation * new Vector3(x * z, y * z, position.z);
         }
-        public Vector3 ViewportToScreenPoint(Vector3 p) { Rect r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-        public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-        public Ray ViewportPointToRay(Vector3 position)
+        public Vector3 WorldToScreenPoint(Vector3 position)
         {
-            if (orthographic)
-                return new Ray(ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), transform.forward);
-            Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            return new Ray(near, near - transform.position);
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
         }
-        public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+            => ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(near, orthographic ? transform.forward : near - transform.position);
+        }
     }
 }

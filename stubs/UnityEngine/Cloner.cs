@@ -79,13 +79,27 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (var b = type; b != null && b != typeof(object); b = b.BaseType)
                 foreach (var f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsNotSerialized && !f.IsInitOnly && !f.IsLiteral) list.Add(f);
+                    if (!f.IsNotSerialized && !f.IsLiteral) list.Add(f);
             return s_Fields[type] = list.ToArray();
         }
 
+        // A field holding a plain object that Unity would not serialize (a service, subject, disposable...) keeps the copy's own value.
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
-            foreach (var f in Fields(src.GetType())) f.SetValue(dst, Copy(f.GetValue(src), map));
+            foreach (var f in Fields(src.GetType()))
+            {
+                object v = f.GetValue(src);
+                if (v != null && !(v is Object) && !(v is Delegate) && !(v is string) && !v.GetType().IsValueType && !v.GetType().IsArray
+                    && !(v is IList || v is IDictionary) && !SerializableChain(v.GetType())) continue;
+                f.SetValue(dst, Copy(v, map));
+            }
+        }
+
+        static bool SerializableChain(Type t)
+        {
+            for (var b = t; b != null && b != typeof(object); b = b.BaseType)
+                if (b.IsDefined(typeof(SerializableAttribute), false)) return true;
+            return false;
         }
 
         static bool IsPlain(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t.IsPointer;
@@ -123,7 +137,7 @@ namespace UnityEngine
                 else foreach (DictionaryEntry e in (IDictionary)v) ((IDictionary)n).Add(Copy(e.Key, map), Copy(e.Value, map));
                 return n;
             }
-            if (!t.IsDefined(typeof(SerializableAttribute), false) && !IsClosure(t)) return v;
+            if (!SerializableChain(t) && !IsClosure(t)) return v;
             var o = RuntimeHelpers.GetUninitializedObject(t);
             map[v] = o;
             foreach (var f in Fields(t)) f.SetValue(o, Copy(f.GetValue(v), map));

@@ -8,7 +8,6 @@ namespace UnityEngine
 
     public static partial class Debug
     {
-
         internal static void Write(LogType type, string message, string stack = "", string console = null)
         {
             if (Host.LogToConsole)
@@ -23,7 +22,6 @@ namespace UnityEngine
         public static void Log(object message) => Write(LogType.Log, Str(message));
         public static void Log(object message, Object context) => Write(LogType.Log, Str(message));
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message));
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, Str(message));
         public static void LogError(object message) => Write(LogType.Error, Str(message), new StackTrace(1, true).ToString());
@@ -35,12 +33,8 @@ namespace UnityEngine
             => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", exception.ToString());
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
-        public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, Str(message)); }
 
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
     }
 }

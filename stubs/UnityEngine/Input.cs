@@ -4,15 +4,12 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public partial struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static partial class Input
@@ -32,14 +29,9 @@ namespace UnityEngine
         public static Touch GetTouch(int index)
         {
             if (index != 0 || touchCount == 0) throw new System.ArgumentException("Index out of bounds.");
-            var d = s_FramePos - s_PrevPos;
-            return new Touch
-            {
-                position = s_FramePos, deltaPosition = d, tapCount = 1,
-                phase = s_Down ? TouchPhase.Began : s_Up ? TouchPhase.Ended : d.sqrMagnitude > 0 ? TouchPhase.Moved : TouchPhase.Stationary
-            };
+            bool moved = (s_FramePos - s_PrevPos).sqrMagnitude > 0;
+            return new Touch { position = s_FramePos, phase = s_Down ? TouchPhase.Began : s_Up ? TouchPhase.Ended : moved ? TouchPhase.Moved : TouchPhase.Stationary };
         }
-        public static Touch[] touches => touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) };
         public static bool GetKey(KeyCode key) => s_Keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_Keys.Contains(key) && !s_PrevKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !s_Keys.Contains(key) && s_PrevKeys.Contains(key);

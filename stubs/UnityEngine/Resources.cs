@@ -133,6 +133,5 @@ namespace UnityEngine
             op.Complete();
             return op;
         }
-
     }
 }

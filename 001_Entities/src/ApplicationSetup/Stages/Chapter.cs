@@ -36,7 +36,7 @@ namespace ApplicationSetup.Stages
 
         public string title { get { return LocalizationService.GetString(m_title); } }
 
-        public string indexName { get { return LocalizationService.GetString("Generic/chapt") + (index+1); } }
+        public string indexName { get { return LocalizationService.GetString("Generic/chapt") + " " + (index+1); } }
 
         public int uniqueID { get { return m_chapterUniqueId.Aggregate(17, (hash, c) => hash * 31 + c); } }
 

@@ -583,6 +583,7 @@ namespace Entities.Human
             // spots the player.
             Direction randomDirection = GetAllValidFallDirections().Random();
             anim.GotShot(randomDirection);
+            OnDie?.Invoke(DeathType.Shot);
         }
 
         protected override void Die()

@@ -264,12 +264,14 @@ public class Language : ScriptableObject
     [Sirenix.OdinInspector.Button(Sirenix.OdinInspector.ButtonSizes.Small)]
     public void BuildLocalStorage()
     {
+        if (!useCustomStoredPhases && source != null)
+            m_storedPhases = SourceToPhrases();
     }
 
 
     public Phase[] SourceToPhrases()
     {
-        return new Phase[0];
+        return source is TextAsset csv ? Parser.Parse(csv.text) : new Phase[0];
     }
 
     public Dictionary<string, Phase> PhasesArrayToDictionary(Phase[] phases)
