@@ -67,7 +67,8 @@ public static class MainMenus
         var store = Button(menu, "Store", "Main menu/store");
         var lives = Button(menu, "Lives", "Main menu/lives");
         var dailyReward = Button(menu, "Daily reward", "Main menu/daily reward");
-        // The chest's look follows the Normal and Disabled triggers of the button's animation transition.
+        // The chest follows the Normal and Disabled triggers of the button's animation transition; from
+        // an idle entry state, so that each trigger is used up by the move to its state.
         dailyReward.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("Daily reward chest")
             .Trigger("Normal").Trigger("Disabled").State("Idle").State("Normal").State("Disabled")
             .AnyTransition("Normal", "Normal").AnyTransition("Disabled", "Disabled");
@@ -134,6 +135,19 @@ public static class MainMenus
         return system.Set("lifeCollectedParticles", system.gameObject.AddComponent<ParticleSystem>())
             .Set("productionBeginSound", Sound("life production begin", 1f))
             .Set("lifeCollectedSound", Sound("life collected", 1f)).gameObject;
+    }
+
+    // The older level picker: a button per level (build index = button + 3) on pages of buttons.
+    [ResourceAsset("MainMenu/MainMenuScene")]
+    static Object MainMenuScenePrefab()
+    {
+        var picker = UiPrefab.Add<MainMenuScene>(null, "MainMenuScene");
+        var pages = new[] { UiPrefab.Child(picker, "Levels 1-4"), UiPrefab.Child(picker, "Levels 5-8") };
+        pages[1].SetActive(false);
+        return picker.Set("scenesAvailableButtons", Enumerable.Range(0, 8).Select(i => UiPrefab.Button(pages[i / 4].transform, "Level " + (i + 1), (i + 1).ToString())).ToArray())
+            .Set("loadSceneButton", Button(picker, "Play", "Misc/play")).Set("stagesList", pages)
+            .Set("nextStageListButton", UiPrefab.Button(picker, "Next", ">"))
+            .Set("backgrounds", new[] { Mark(picker, "Background 1"), Mark(picker, "Background 2") }).gameObject;
     }
 
     [ResourceAsset("Menus/StagesMenu")]
@@ -242,10 +256,7 @@ public static class MainMenus
     {
         var menu = UiPrefab.Canvas<LanguagesMenu>("LanguagesMenu");
         menu.currentLanguageColor = new Color(1f, 0.8f, 0f);
-        menu.defaultColor = Color.white;
         menu.languagesContainer = UiPrefab.Child(menu, "Languages").transform;
-        // Placeholder, replaced by one button per language.
-        UiPrefab.TmpButton(menu.languagesContainer, "Language", "Language");
         menu.languageButtonPrefab = UiPrefab.TmpButton(null, "Language button");
         menu.okButton = Button(menu, "Ok", "Misc/ok");
         Label(menu, "Title", "Settings/languages");
@@ -288,8 +299,7 @@ public static class MainMenus
         return menu.Set("chapterClueDisplayPrefab", Resources.Load<ChapterClueDisplay>("Prefabs/ChapterClueDisplay"))
             .Set("cluesContainer", scroll.content)
             .Set("chapterIndexText", UiPrefab.Tmp(menu, "Chapter and level"))
-            .Set("scrollController", scroll.gameObject.AddComponent<HorizontalScrollSnap>())
-            .Set("noCluesGO", Mark(menu, "No clues")).Set("hasCluesGO", scroll.gameObject).gameObject;
+            .Set("scrollController", scroll.gameObject.AddComponent<HorizontalScrollSnap>()).gameObject;
     }
 
     [ResourceAsset("Prefabs/ChapterClueDisplay")]
@@ -347,11 +357,9 @@ public static class MainMenus
         menu.levelIndexText = UiPrefab.Tmp(menu, "Level");
         menu.turnsText = UiPrefab.Tmp(menu, "Turns");
         menu.timerText = UiPrefab.Tmp(menu, "Time");
-        menu.movesPrizeText = UiPrefab.Tmp(menu, "Turns prize");
-        menu.timerPrizeText = UiPrefab.Tmp(menu, "Time prize");
         menu.turnsLineGO = Mark(menu, "Turns bonus");
         menu.timerLineGO = Mark(menu, "Time bonus");
-        menu.playButton = Button(menu, "Play", "Hardcore/play");
+        menu.playButton = Button(menu, "Play", "Misc/play");
         menu.playSound = UiPrefab.Add<AudioSource>(menu, "Play sound");
         menu.playSound.clip = AudioClip.Create("hardcore play", 2f);
         return menu.gameObject;

@@ -168,9 +168,8 @@ public class
         //Remove the entity on the breakable tile, because while rewinding we may get a new source of truth over the enemy position.
         entityOverMe = null;
 
-        // Each undo needs an earlier SaveTurnData. Popping an empty stack throws
-        // InvalidOperationException.
-        Hashtable savedTurnData = previousTurnDatas.Pop();
+        // Each undo needs an earlier SaveTurnData. The first snapshot stays, as an entity's does.
+        Hashtable savedTurnData = previousTurnDatas.Count == 1 ? previousTurnDatas.Peek() : previousTurnDatas.Pop();
         m_breakSteps = (int) savedTurnData["prevBreakStep"];
         UpdateSimpleBreakSprites();
 

@@ -74,8 +74,7 @@ public class DynamicPromotionBanner : MonoBehaviour
 
     void CallOpenMenu()
     {
-        // Unknown values, including any new menu name, fall back to the promotion menu itself;
-        // "facebook connect" opens nothing.
+        // Unknown values, including any new menu name, fall back to the promotion menu itself.
         switch (remoteSettings.promotionMenuToOpen)
         {
             case "store":
@@ -85,6 +84,7 @@ public class DynamicPromotionBanner : MonoBehaviour
                 LifeProductionMenu.Show();
                 break;
             case "facebook connect":
+                Menus.MainMenu.FacebookConnectMenu.Show();
                 break;
             case "settings":
                 Menus.MainMenu.SettingsMenu.Show();

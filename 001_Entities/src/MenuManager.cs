@@ -14,7 +14,22 @@ public class MenuManager : MonoBehaviour
 {
     public const string PrefabsFolder = "Menus/";
 
-    public static MenuManager instance { get; private set; }
+    private static MenuManager current;
+
+    /// <summary>
+    /// A scene without one, like the entity tests' (they place only the HUD), gets one on its own
+    /// GameObject, injected by the scene's context.
+    /// </summary>
+    public static MenuManager instance
+    {
+        get
+        {
+            if (current == null && FindObjectOfType<SceneContext>() is SceneContext context)
+                context.Container.Inject(new GameObject("MenuManager").AddComponent<MenuManager>());
+            return current;
+        }
+        private set => current = value;
+    }
 
     [Inject] private DiContainer container;
     // Declared by the project context; a test scene may leave it out.
@@ -32,9 +47,9 @@ public class MenuManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (instance == this)
+        if (current == this)
         {
-            instance = null;
+            current = null;
         }
     }
 

@@ -61,7 +61,7 @@ public class ScreenRatioToCameraFov : MonoBehaviour
         var vector = GetMainGameViewSize();
         var heightf = vector.y;
         var widthf = vector.x;
-        var fov = Evaluate(widthf, heightf);
+        var fov = Evaluate(heightf, widthf);
         GetComponent<Camera>().fieldOfView = fov;
     }
 

@@ -247,10 +247,10 @@ public class Tile : MonoBehaviour {
     }
 
     public T GetInteractable<T>() where T : IInteractable {
-        // An enemy wins over any other T. The cast throws InvalidCastException if that enemy is
-        // not a T.
+        // An enemy wins over any other T; an enemy that is not a T (a zombie, when a padlock door
+        // looks for itself on the last waypoint) is passed over.
         var enemy = GetObject<IEnemy>();
-        if (enemy != null) {
+        if (enemy is T) {
             return (T) enemy;
         }
         return GetObject<T>();

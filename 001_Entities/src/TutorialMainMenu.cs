@@ -49,6 +49,7 @@ public class TutorialMainMenu : MonoBehaviour
         // Clear stored life-production state so the tour starts from idle.
         PlayerPrefs.DeleteKey("life production: finalized time");
         PlayerPrefs.DeleteKey("life production: is producing life");
+        lifeProduction.Load();
         yield return StartCoroutine(ShowLifeProduction());
         yield return StartCoroutine(ShowDailyReward());
         inventory.tutorialMenuNavigation = true;

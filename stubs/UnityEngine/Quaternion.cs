@@ -31,7 +31,9 @@ namespace UnityEngine
 
         static Vector3 ToEuler(Quaternion q)
         {
-            double qx = q.x, qy = q.y, qz = q.z, qw = q.w;
+            double n = Math.Sqrt(q.x * (double)q.x + q.y * (double)q.y + q.z * (double)q.z + q.w * (double)q.w);
+            if (n == 0) n = 1;
+            double qx = q.x / n, qy = q.y / n, qz = q.z / n, qw = q.w / n;
             double m12 = 2 * (qy * qz - qw * qx);
             double ex, ey, ez;
             if (m12 < -0.99999 || m12 > 0.99999)

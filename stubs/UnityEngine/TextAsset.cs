@@ -6,7 +6,5 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text ?? string.Empty; }
 
         public string text { get; }
-
-        public override string ToString() => text;
     }
 }

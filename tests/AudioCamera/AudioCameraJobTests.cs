@@ -55,6 +55,9 @@ public class AudioCameraJobTests
         return count;
     }
 
+    internal static void Near(Vector3 expected, Vector3 actual, float within = 0.01f, string message = null) =>
+        Assert.AreEqual(0f, Vector3.Distance(expected, actual), within, $"{message} expected {expected}, was {actual}");
+
     internal static AudioGroup Sound(string name, float length = 0.5f) =>
         new AudioGroup { name = name, audios = new[] { new Audio { name = name, clip = AudioClip.Create(name, length) } } };
 
@@ -170,6 +173,10 @@ public class AudioCameraJobTests
         var view = camera.WorldToViewportPoint(player.position);
         Assert.AreEqual(0.5f, view.x, 0.05f);
         Assert.AreEqual(0.5f, view.y, 0.05f);
+        // A step aside keeps the player in the safe zone, yet the camera centres the walk's end.
+        Walk(player, new Vector3(0f, 0f, 4f));
+        Host.RunSeconds(1.5f);
+        Assert.AreEqual(0f, camera.transform.position.x, 0.05f);
 
         // Grabbing the ground at tile (2, 4) and dragging it over tile (0, 4) moves the camera 2 units along x.
         var x = camera.transform.position.x;
@@ -237,7 +244,7 @@ public class AudioCameraJobTests
         }, wait: false);
 
         var sprites = new System.Collections.Generic.List<Sprite>();
-        for (var i = 0; i < 90; i++, Host.Frame()) sprites.Add(fx[5].GetComponent<SpriteRenderer>().sprite);
+        for (var i = 0; i < 90; i++, Host.Frame()) if (fx[5].GetComponent<SpriteRenderer>().sprite is Sprite sprite) sprites.Add(sprite);
         var time = Time.time;
         Assert.AreEqual(time * 0.2f, fx[0].GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x, 1e-4f);
         Assert.AreEqual(time * 0.2f, fx[1].GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x, 1e-4f);
@@ -254,6 +261,6 @@ public class AudioCameraJobTests
         // The player stands within the raven's safe distance: it flies from its closest node to the other one.
         Assert.IsTrue(Host.RunUntil(() => raven.isFlying, 2f));
         Assert.IsTrue(Host.RunUntil(() => !raven.isFlying, 5f));
-        Assert.AreEqual(0f, Vector3.Distance(raven.transform.position, node), 0.1f);
+        Near(node, raven.transform.position, 0.1f);
     }
 }

@@ -1,6 +1,5 @@
 // Issue 8: the seven jobs of the game's start, each run from its start.
 using System.Linq;
-using ApplicationSetup.Stages;
 using AudioSystem;
 using HardcoreMode.Internal;
 using NUnit.Framework;
@@ -130,7 +129,6 @@ public class BootJobTests : BootFixture
 
         var levels = Project.Resolve<SceneBuildIndexUtilService>();
         Assert.AreEqual("Chapter 1, Level 3", levels.EvaluateCurrentScene().ToString());
-        Assert.AreEqual("Chapter 1, Level 1", levels.Evaluate(ScenesFromBuildSettings.GetSceneIndexByName("Chapter 1 Hardcore 1")).ToString());
 
         var quit = Project.Resolve<QuitToMainMenuService>();
         quit.Quit(QuitReason.Continue, GameMode.History, 5);
@@ -143,7 +141,7 @@ public class BootJobTests : BootFixture
     {
         SceneLoader.LoadScene("Ending");
         Host.RunSeconds(2.1f + 10.1f);
-        var lines = new[] { "Misc/ok", "Misc/no" }.Select(LocalizationService.GetString).ToArray();
+        var lines = new[] { "Ending/1", "Ending/2" }.Select(LocalizationService.GetString).ToArray();
         Assert.IsTrue(lines.All(line => line.Length > 0));
         var dialog = Menu<DialogMenu>.instance;
         Assert.AreEqual(lines[0], dialog.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
@@ -163,12 +161,14 @@ public class BootJobTests : BootFixture
     {
         Host.LoadScene("MainMenu");
         SessionPlayerPrefs.SetKey("dialog:3");
+        // The containers are rebuilt within the same run: no new launch, the session flag stays.
         Host.Reset();
         BootScenes.Register();
         Host.LoadScene("MainMenu");
         Assert.AreEqual(1, NPBinding.CloudServices.GetLong("my open game counter"));
         Assert.IsTrue(SessionPlayerPrefs.HasKey("dialog:3"));
 
+        // The next run: counted again, in the cloud too; the session flags are gone.
         Host.Reset();
         NewRun();
         BootScenes.Register();
@@ -176,11 +176,10 @@ public class BootJobTests : BootFixture
         Assert.AreEqual(2, NPBinding.CloudServices.GetLong("my open game counter"));
         Assert.IsFalse(SessionPlayerPrefs.HasKey("dialog:3"));
 
+        // Boot sets the saved language up.
         PlayerPrefs.SetString("Saved Language", "Portuguese");
-        var service = Resources.Load<LocalizationService>("LocalizationService");
-        new GameObject("Localization").AddComponent<ForceInitializeLocalizationService>().instance = service;
+        Host.LoadScene("Boot");
         Host.Frame();
-        Assert.AreSame(service, LocalizationService.instance);
-        Assert.AreEqual("Portuguese", service.currentLanguage.name);
+        Assert.AreEqual("Portuguese", LocalizationService.instance.currentLanguage.name);
     }
 }

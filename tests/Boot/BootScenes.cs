@@ -18,7 +18,7 @@ public static class BootScenes
     public static void Register()
     {
         Host.SetBuildScenes(ScenesFromBuildSettings.scenes);
-        Host.RegisterScene("Boot", Boot);
+        Host.RegisterScene("Boot", () => Boot());
         Host.RegisterScene("Intro", Intro);
         Host.RegisterScene("load screen", LoadScreen);
         Host.RegisterScene("Ending", Ending);
@@ -32,15 +32,20 @@ public static class BootScenes
         return context;
     }
 
-    /// <summary>The storage-permission screen (two explanation pages, each with its ask button), the dispatcher its callbacks use, and the OBB loader.</summary>
-    public static void Boot()
+    /// <summary>
+    /// The language set-up, the storage-permission screen (two explanation pages, each with its ask
+    /// button), the dispatcher its callbacks use, and the OBB loader.
+    /// </summary>
+    public static AndroidAskPermissionBehaviour Boot()
     {
+        new GameObject("Localization").AddComponent<ForceInitializeLocalizationService>().instance = Resources.Load<LocalizationService>("LocalizationService");
         new GameObject("UnityMainThreadDispatcher").AddComponent<UnityMainThreadDispatcher>();
         var screen = UiPrefab.Canvas<AndroidAskPermissionBehaviour>("AskPermission");
         screen.explanationUIs = new[] { UiPrefab.Child(screen, "Explanation 1"), UiPrefab.Child(screen, "Explanation 2") };
         screen.askPermissionButtons = screen.explanationUIs.Select(page => UiPrefab.Button(page.transform, "Allow")).ToArray();
         screen.quitButton = UiPrefab.Button(screen, "Quit");
         new GameObject("ObbLoader").AddComponent<ObbLoader>();
+        return screen;
     }
 
     /// <summary>The intro with its hidden loading bar and its hidden serial panel.</summary>
@@ -70,7 +75,7 @@ public static class BootScenes
         new GameObject("MenuManager").AddComponent<MenuManager>();
         var ending = new GameObject("Ending").AddComponent<global::Ending>();
         ending.dialog = ScriptableObject.CreateInstance<DialogData>();
-        ending.dialog.dialogs = new[] { new LocalizedString { key = "Misc/ok" }, new LocalizedString { key = "Misc/no" } };
+        ending.dialog.dialogs = new[] { new LocalizedString { key = "Ending/1" }, new LocalizedString { key = "Ending/2" } };
         ending.videoPlayer = new GameObject("Video").AddComponent<VideoPlayer>();
         ending.finalTextCanvasGroup = UiPrefab.CanvasGroup(UiPrefab.Canvas<Canvas>("Final text"), "Text");
         ending.finalTextCanvasGroup.alpha = 0f;
@@ -108,12 +113,15 @@ public abstract class BootFixture
     {
         Application.logMessageReceived -= OnLog;
         Host.Reset();
+        NewRun();
         CollectionAssert.IsEmpty(errors);
     }
 
-    /// <summary>The app is started again: what lives for one run (process statics) starts over.</summary>
+    /// <summary>The app is started again on an English device: what lives for one run (statics, asset state) starts over.</summary>
     protected static void NewRun()
     {
+        Application.systemLanguage = SystemLanguage.English;
+        LocalizationService.instance.currentLanguage = null;
         const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
         typeof(Dependency).GetField("inventory", statics).SetValue(null, null);
         typeof(Services.OpenGameCounterService).GetField("alreadyIncrementedOnce", statics).SetValue(null, false);

@@ -203,7 +203,8 @@ public class InGameMenuTests
         Assert.IsNull(ErrorMenu.instance);
         CollectionAssert.AreEqual(new[] { true }, answers);
 
-        Host.Click(hud.quitGameButton.gameObject);
+        Host.Key(KeyCode.Escape); // back on the HUD asks before leaving
+        Assert.AreEqual(LocalizationService.GetString("YesNo Dialog/exit level"), Field<TextMeshProUGUI>(YesNoDialogMenu.instance, "messageText").text);
         Answer(true);
         Host.Frame();
         Assert.AreEqual("load screen", SceneManager.GetActiveScene().name);

@@ -28,12 +28,16 @@ public class MainMenuTests : MainMenuSceneFixture
         var inventory = ReturningPlayer();
         inventory.money = 250;
         Finish(inventory, 0, 3);
+        // The review is due: first asked over an hour ago, three launches since.
+        PlayerPrefs.SetString("np-rate-next-prompt", DateTime.UtcNow.AddHours(-1).ToString("o"));
+        PlayerPrefs.SetInt("np-rate-launches", 3);
         LoadMainMenu();
 
         var menu = MainMenu.instance;
         Assert.AreSame(menu, Top);
         Assert.AreEqual("Chapter 1 / Level 4", menu.currentStageText.text);
         Assert.AreEqual("250", FirebaseAnalytics.UserProperties["inventory_coins"]);
+        StringAssert.StartsWith("Enjoying the game?", NPBinding.Utility.RateMyApp.Prompts.Single());
         Click(menu, "storyModeButton");
         Assert.AreSame(StagesMenu.instance, Top);
         Click(StagesMenu.instance, "closeButton");
@@ -45,7 +49,7 @@ public class MainMenuTests : MainMenuSceneFixture
 
         Host.Key(KeyCode.Escape);
         Host.Key(KeyCode.Escape);
-        Assert.AreEqual("Do you want to leave the game?", Text(YesNoDialogMenu.instance, "messageText"));
+        Assert.AreEqual("Do you really want to leave?", Text(YesNoDialogMenu.instance, "messageText"));
         Click(YesNoDialogMenu.instance, "yesButton");
         CollectionAssert.Contains(logs, "Application.Quit");
     }
@@ -78,6 +82,23 @@ public class MainMenuTests : MainMenuSceneFixture
         Assert.IsFalse(StagesMenu.instance.currentChapterDisplay.purchaseChapterGameObject.activeSelf, "bought for good");
         Host.Click(StagesMenu.instance.chapterDisplays[0].stageDisplays[2].gameObject);
         Assert.IsTrue(Host.RunUntil(() => ActiveScene == "Chapter 1 Level 3", 5), "played through the loading screen");
+    }
+
+    [Test]
+    public void OldLevelPicker_PlaysTheChosenLevelWhileLivesLast()
+    {
+        var inventory = ReturningPlayer();
+        LoadMainMenu();
+        var picker = Resolve<Zenject.DiContainer>().InstantiatePrefab(Resources.Load<GameObject>("MainMenu/MainMenuScene"), Vector3.zero, Quaternion.identity, null).GetComponent<MainMenuScene>();
+        Host.Frame();
+        Click(picker, "nextStageListButton");
+        Click(picker, "scenesAvailableButtons", 5);
+        Assert.AreEqual(Color.white, Field<Button[]>(picker, "scenesAvailableButtons")[5].GetComponent<Image>().color);
+        Assert.IsFalse(Field<Button>(picker, "loadSceneButton").interactable, "no lives");
+        inventory.life = 1;
+        Host.Frame();
+        Click(picker, "loadSceneButton");
+        Assert.IsTrue(Host.RunUntil(() => ActiveScene == "Chapter 1 Level 6", 5));
     }
 
     [Test]
@@ -249,6 +270,7 @@ public class MainMenuTests : MainMenuSceneFixture
         var carousel = Object.FindObjectOfType<UnityEngine.UI.Extensions.ScrollSnap>();
         Host.RunSeconds(6.1f);
         Assert.AreEqual(0, carousel.CurrentPage(), "wrapped after the third page");
+        Assert.IsTrue(carousel.GetComponentsInChildren<DefaultNamespace.PaginationShit>()[0].isOn);
         Host.Click(carousel.gameObject);
         Host.Frame();
         Assert.AreSame(DynamicPromotionMenu.instance, Top, "a tap opens the promotion");
@@ -286,6 +308,8 @@ public class MainMenuTests : MainMenuSceneFixture
         Assert.AreEqual(new[] { false, true }, new[] { Field<Button>(MainMenu.instance, "storyModeButton").interactable, lives.interactable });
         Click(MainMenu.instance, "openLifeProductionButton");
         Assert.AreEqual(5, (Resolve<LifeProduction>().productionEndTime - DateTime.Now).TotalSeconds, 1);
+        // The production runs on the wall clock, so after five simulated seconds the second press
+        // shows its timer rather than collecting.
         Host.RunSeconds(5);
         Click(MainMenu.instance, "openLifeProductionButton");
         LifeProductionMenu.Hide();

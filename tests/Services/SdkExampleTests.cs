@@ -51,8 +51,6 @@ public class SdkExampleTests : ServicesFixture
             // The pages of Sample01 (one, then three at once) and of Sample06's awaiter.
             Assert.IsTrue(RunUntilReal(() => logs.Count(l => l.StartsWith("/.")) == 5 && logs.Contains("NotFound") && page != null));
             Host.RunSeconds(4.5f);
-            samples.transform.position = new Vector3(0, 100, 0);
-            Host.Frame();
             StringAssert.StartsWith("/five.", page);
             Assert.AreEqual(1, logs.Count(l => l.EndsWith("+LogCallback")), "Sample04 relays the warning once");
             CollectionAssert.IsSubsetOf(new[] { "404 Not Found", "cube", "destroy", "10", "100" }, logs);

@@ -96,12 +96,12 @@ public class ServiceJobTests : ServicesFixture
         store.BuyLifeWithCoins(3, 400);
         Answer("Yes");
         store.BuyAmmoWithCoins(2, 100);
-        Answer("No");
+        Answer("Yes");
         FakeStore.CompleteNextPurchase = true;
         store.BuyUnlimitedLives();
         Host.RunFrames(2);
         Assert.AreEqual(new[] { "pack_3000_coins", "promo_1", "unlimited_lives" }, bought);
-        Assert.AreEqual(new[] { 4600, 5, 6 }, new[] { inventory.money, inventory.bullets, inventory.m_life });
+        Assert.AreEqual(new[] { 4500, 7, 6 }, new[] { inventory.money, inventory.bullets, inventory.m_life });
         Assert.IsTrue(inventory.hasInfiniteLives);
         Assert.Contains("LogEvent purchases item=3_lifes used_coins=400", Firebase.Analytics.FirebaseAnalytics.Logged);
     }
@@ -282,10 +282,7 @@ public class ServiceJobTests : ServicesFixture
     public void SerialCheck_TheLicenceServerRefusesAndItsErrorShows()
     {
         using var web = new LocalWeb(path => (200, LocalWeb.Text("ERROR|Invalid code")));
-        var serial = new GameObject("Serial").AddComponent<SerialValidation>();
-        serial.errorText = new GameObject("Error").AddComponent<TMPro.TextMeshProUGUI>();
-        serial.inputField = new GameObject("Code").AddComponent<TMPro.TMP_InputField>();
-        serial.tryValidateButton = new GameObject("Validate").AddComponent<UnityEngine.UI.Button>();
+        var serial = SerialPanel();
         var validated = false;
         serial.OnValidationSucess += () => validated = true;
         Host.Frame();

@@ -127,10 +127,7 @@ public class ServiceRuleTests : ServicesFixture
     public void SerialCheck_WithNoLicenceServerTheNetworkErrorShows()
     {
         Host.WebHost = "http://127.0.0.1:" + FreePort();
-        var serial = new GameObject("Serial").AddComponent<SerialValidation>();
-        serial.errorText = new GameObject("Error").AddComponent<TMPro.TextMeshProUGUI>();
-        serial.inputField = new GameObject("Code").AddComponent<TMPro.TMP_InputField>();
-        serial.tryValidateButton = new GameObject("Validate").AddComponent<UnityEngine.UI.Button>();
+        var serial = SerialPanel();
         Host.Frame();
         Host.Click(serial.tryValidateButton.gameObject);
         Assert.IsTrue(RunUntilReal(() => serial.tryValidateButton.interactable));

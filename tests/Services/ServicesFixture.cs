@@ -11,7 +11,6 @@ using Firebase.RemoteConfig;
 using NUnit.Framework;
 using SdkIntegration;
 using UnityEngine;
-using VoxelBusters.NativePlugins;
 using Zenject;
 
 /// <summary>
@@ -46,7 +45,7 @@ public abstract class ServicesFixture
         Host.Reset();
         typeof(Dependency).GetField("inventory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ProjectContext.Instance.EnsureIsInitialized();
-        // Remote config answers a frame late and the store a frame after that.
+        // Remote config answers a frame late; the promotion service follows it.
         Host.RunFrames(3);
     }
 
@@ -66,6 +65,16 @@ public abstract class ServicesFixture
     {
         new GameObject("Menus").AddComponent<MenuManager>();
         return Scene();
+    }
+
+    /// <summary>The intro scene's serial panel, with its message, code field and button.</summary>
+    protected static SerialValidation SerialPanel()
+    {
+        var serial = new GameObject("Serial").AddComponent<SerialValidation>();
+        serial.errorText = new GameObject("Error").AddComponent<TMPro.TextMeshProUGUI>();
+        serial.inputField = new GameObject("Code").AddComponent<TMPro.TMP_InputField>();
+        serial.tryValidateButton = new GameObject("Validate").AddComponent<UnityEngine.UI.Button>();
+        return serial;
     }
 
     /// <summary>Presses the named button of the open yes/no dialog.</summary>

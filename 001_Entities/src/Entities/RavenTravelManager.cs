@@ -55,8 +55,8 @@ namespace Entities
 			var neibors = GetNeibors(closestTransform, rootPoints);
 			Transform randomNode = null;
 			// Loops until it draws a neighbor other than the closest node; if that node is the
-			// only neighbor, this never ends.
-			while ((randomNode == null) || (randomNode == closestTransform))
+			// only neighbor, it is taken itself.
+			while ((randomNode == null) || (randomNode == closestTransform && neibors.Length > 1))
 			{
 				int index = UnityEngine.Random.Range(0, neibors.Length);
 				randomNode = neibors[index];

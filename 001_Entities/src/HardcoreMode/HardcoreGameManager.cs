@@ -101,9 +101,9 @@ namespace HardcoreMode
 			    text.Append('-');
 		    }
 
-		    // Milliseconds run 0 to 999, so only the first two digits are kept: 457 ms shows as
-		    // "45".
-		    var millisecond = Mathf.Abs(time.Milliseconds).ToString("00");
+		    // Milliseconds run 0 to 999, padded to three digits of which the first two are kept:
+		    // 457 ms shows as "45", 50 ms as "05".
+		    var millisecond = Mathf.Abs(time.Milliseconds).ToString("000");
 		    if (millisecond.Length > 2)
 			    millisecond = millisecond.Remove(2);
 
@@ -229,6 +229,9 @@ namespace HardcoreMode.Internal
 			timerText.text = HardcoreStringFormatter.TimeToString(timer.initialTime);
 
 			player.OnDie += GameoverByPlayerDeath;
+
+			// Saves a baseline before any turn is played, so the first undo has a state to return to.
+			turnManager.SaveTurn();
 
 			// start timer if player moves
 			player.OnBeginMoveAsObservable()

@@ -136,6 +136,7 @@ namespace Entities.Human.Audio
                     clip = dieByZombieClip;
                     break;
 
+                case DeathType.Knife:
                 case DeathType.Shot:
                     clip = dieByShotClip;
                     break;
