@@ -488,6 +488,9 @@ public class Player : Entity, IEntity, IZombieEnemy
     {
         LookAtAnimated(zombie.position, 0.25f);
         Die(DeathType.Zombie);
+        // The camera frames the zombie and the player until a rewind brings the player back.
+        var cameraController = FindObjectOfType<CameraController>();
+        if (cameraController != null) cameraController.GetModule<CinematicModule>().BeginCinematic(zombie.transform);
     }
 
     public void DieByHumanHit() => Die(DeathType.HitByHuman);
@@ -542,6 +545,9 @@ public class Player : Entity, IEntity, IZombieEnemy
         isMyTurn = true;
         isEnemiesTurn = false;
         anim.Rebind();
+        var cameraController = FindObjectOfType<CameraController>();
+        var cinematic = cameraController != null ? cameraController.GetModule<CinematicModule>() : null;
+        if (cinematic != null && cinematic.inCinematicMode) cinematic.EndCinematicCamera();
     }
 
     #endregion

@@ -86,7 +86,7 @@ public class Rat : MonoBehaviour
 		{
 			// PingPong over length minus one walks the points forward then back: for 4 points,
 			// 1,2,3,2,1,0,1...
-			pathIndex = 0*Mathf.RoundToInt(Mathf.PingPong(++currentPathIndex, quacks.Length - 1));
+			pathIndex = Mathf.RoundToInt(Mathf.PingPong(++currentPathIndex, quacks.Length - 1));
 		}
 	}
 

@@ -1,6 +1,7 @@
 // Sound, music, camera and the visual scripts (issue 11), each run from the demo story level or the
 // project context as the game joins them.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AudioSystem;
 using AudioSystem.Environment;
@@ -243,7 +244,7 @@ public class AudioCameraJobTests
             rat = Thing("Rat", new Vector3(4f, 0f, -1.5f)).AddComponent<Rat>().Set("pathV2", path);
         }, wait: false);
 
-        var sprites = new System.Collections.Generic.List<Sprite>();
+        var sprites = new List<Sprite>();
         for (var i = 0; i < 90; i++, Host.Frame()) if (fx[5].GetComponent<SpriteRenderer>().sprite is Sprite sprite) sprites.Add(sprite);
         var time = Time.time;
         Assert.AreEqual(time * 0.2f, fx[0].GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x, 1e-4f);
@@ -256,7 +257,7 @@ public class AudioCameraJobTests
         Assert.AreEqual((0f, 1f), (blood[0].color.a, blood[1].color.a), "the second splash replaced the first after a second");
         Assert.That(parts.Count(p => p.activeSelf), Is.InRange(1, 15));
         Assert.AreEqual(-1f + 0.5f * (time - 1f), rat.transform.position.z, 0.05f, "to its first point, then on");
-        Assert.AreEqual(Vector3.forward, rat.transform.forward);
+        Near(Vector3.forward, rat.transform.forward);
 
         // The player stands within the raven's safe distance: it flies from its closest node to the other one.
         Assert.IsTrue(Host.RunUntil(() => raven.isFlying, 2f));

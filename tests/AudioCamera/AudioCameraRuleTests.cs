@@ -173,15 +173,16 @@ public class AudioCameraRuleTests
     public void Follow_DragHoldsTheCameraForTwoTurnsThenTheFollowResumes()
     {
         var player = Level();
-        Host.Drag(DemoLevel.ScreenPoint(new Vector3(2f, 0f, 4f)), DemoLevel.ScreenPoint(new Vector3(1f, 0f, 4f)), 20);
-        Host.RunSeconds(1f);
-        var dragged = CameraAt;
         var follow = Object.FindObjectOfType<CameraController>().GetModule<FollowModule>();
         Walk(player, new Vector3(1f, 0f, 1f));
+        Host.Drag(DemoLevel.ScreenPoint(new Vector3(2f, 0f, 4f)), DemoLevel.ScreenPoint(new Vector3(0f, 0f, 4f)), 20);
         Host.RunSeconds(1f);
-        Near(dragged, CameraAt, 0.01f, "one turn after the drag");
+        var dragged = CameraAt;
         Assert.IsFalse(follow.IsPlayerInsideCameraBounds());
         Walk(player, new Vector3(1f, 0f, 2f));
+        Host.RunSeconds(1f);
+        Near(dragged, CameraAt, 0.01f, "one turn after the drag");
+        Walk(player, new Vector3(1f, 0f, 3f));
         Host.RunSeconds(2f);
         Assert.AreEqual(FollowModule.FollowMode.Auto, follow.followMode);
         Assert.IsTrue(follow.IsPlayerInsideCameraBounds(), "re-centred");
@@ -191,7 +192,7 @@ public class AudioCameraRuleTests
     public void Follow_PanoramaAndTheLimiterBox()
     {
         var panorama = new Vector3(1f, 25f, -10f);
-        var player = Level(() =>
+        Level(() =>
         {
             var limiter = Thing("Limiter", new Vector3(1f, 0f, 0f), typeof(BoxCollider)).GetComponent<BoxCollider>();
             limiter.size = new Vector3(10f, 1f, 40f);
@@ -218,7 +219,7 @@ public class AudioCameraRuleTests
     [Test]
     public void Cinematic_FramesZombieAndPlayerClearOfWallsThenReturns()
     {
-        var player = Level(() =>
+        Level(() =>
         {
             var wall = Thing("Wall", new Vector3(2f, 5f, 1f), typeof(BoxCollider));
             wall.layer = LayerMask.NameToLayer("Wall");
@@ -231,10 +232,11 @@ public class AudioCameraRuleTests
         Host.RunSeconds(3f);
         // Between the zombie (1, 0, 2) and the player (1, 0, 0), 5 units away at 60 degrees up, on
         // the side with no wall.
-        Near(new Vector3(1f - 2.5f, 5f * Mathf.Sin(60f * Mathf.Deg2Rad), 1f), camera.position, 0.05f);
+        var view = new Vector3(1f - 2.5f, 5f * Mathf.Sin(60f * Mathf.Deg2Rad), 1f);
+        Near(view, camera.position, 0.05f);
         Near((new Vector3(1f, 1f, 1f) - camera.position).normalized, camera.forward);
         Host.Drag(DemoLevel.ScreenPoint(new Vector3(2f, 0f, 4f)), DemoLevel.ScreenPoint(new Vector3(0f, 0f, 4f)), 10);
-        Near(new Vector3(-1.5f, 4.33f, 1f), camera.position, 0.05f, "no drag in a cinematic");
+        Near(view, camera.position, 0.05f, "no drag in a cinematic");
 
         cinematic.EndCinematicCamera();
         Assert.IsTrue(Host.RunUntil(() => !cinematic.inCinematicMode, 1.1f));

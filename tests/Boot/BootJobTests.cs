@@ -141,6 +141,7 @@ public class BootJobTests : BootFixture
     {
         SceneLoader.LoadScene("Ending");
         Host.RunSeconds(2.1f + 10.1f);
+        Assert.IsTrue(Object.FindObjectOfType<UnityEngine.Video.VideoPlayer>().isPlaying);
         var lines = new[] { "Ending/1", "Ending/2" }.Select(LocalizationService.GetString).ToArray();
         Assert.IsTrue(lines.All(line => line.Length > 0));
         var dialog = Menu<DialogMenu>.instance;

@@ -77,6 +77,7 @@ public static class BootScenes
         ending.dialog = ScriptableObject.CreateInstance<DialogData>();
         ending.dialog.dialogs = new[] { new LocalizedString { key = "Ending/1" }, new LocalizedString { key = "Ending/2" } };
         ending.videoPlayer = new GameObject("Video").AddComponent<VideoPlayer>();
+        ending.videoPlayer.clip = new VideoClip("Ending", 60);
         ending.finalTextCanvasGroup = UiPrefab.CanvasGroup(UiPrefab.Canvas<Canvas>("Final text"), "Text");
         ending.finalTextCanvasGroup.alpha = 0f;
     }

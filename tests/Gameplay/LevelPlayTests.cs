@@ -173,6 +173,8 @@ public class LevelPlayTests
         WalkIntoTheZombie();
         CollectionAssert.AreEqual(new[] { DeathType.Zombie }, deaths);
         Assert.IsTrue(Zombie.isEating);
+        var cinematic = Object.FindObjectOfType<CameraController>().GetModule<CinematicModule>();
+        Assert.IsTrue(cinematic.inCinematicMode);
         Assert.AreEqual(lives - 1, inventory.life);
         Host.RunSeconds(3.1f);
         Assert.IsTrue(GameoverMenu.instance == null && YourLifeIsOverMenu.instance == null);
@@ -189,6 +191,8 @@ public class LevelPlayTests
         Host.RunSeconds(3.5f);
         Host.Click(UiButton(GameoverMenu.instance, "Rewind turn").gameObject);
         Assert.IsTrue(Host.RunUntil(() => !Player.isDead, 10f), "the ad plays 5 s");
+        Host.RunSeconds(1.1f);
+        Assert.IsFalse(Object.FindObjectOfType<CameraController>().GetModule<CinematicModule>().inCinematicMode);
         var zombie = Zombie;
         AreNear(V(1, 1), Player.position);
         AreNear(V(1, 3), zombie.position);
