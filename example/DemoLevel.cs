@@ -12,10 +12,21 @@ public static class DemoLevel
     public const string SceneName = "Chapter 1 Level 1";
 
     /// <summary>
-    /// The level: a corridor of 3 x 6 tiles; the player at (1, 0) facing up the corridor, a
-    /// zombie at (1, 2) walking away from it a tile a turn, the exit at (1, 5).
+    /// The level: a corridor of 3 x 6 tiles, then the story level's GameManager and SceneContext.
     /// </summary>
     public static void Build()
+    {
+        BuildCorridor();
+        new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
+
+        var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+        context.ScriptableObjectInstallers = new List<ScriptableObjectInstaller> { ScriptableObject.CreateInstance<GameplayContext>() };
+    }
+
+    /// <summary>
+    /// The camera with its controller, the menu manager and the HUD, as every level has them.
+    /// </summary>
+    public static void BuildCameraAndHud()
     {
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener)) { tag = "MainCamera" };
         camera.transform.position = new Vector3(1f, 10f, -3f);
@@ -24,6 +35,15 @@ public static class DemoLevel
 
         new GameObject("MenuManager", typeof(MenuManager));
         Object.Instantiate(Resources.Load<GameObject>("Menus/InGameUI"));
+    }
+
+    /// <summary>
+    /// A corridor of 3 x 6 tiles: the player at (1, 0) facing up the corridor, a zombie at (1, 2)
+    /// walking away from it a tile a turn, the exit at (1, 5); with the camera and the HUD.
+    /// </summary>
+    public static Zombie BuildCorridor()
+    {
+        BuildCameraAndHud();
 
         var tile = Resources.Load<Tile>("Prefabs/Tile");
         for (var x = 0; x < 3; x++)
@@ -31,16 +51,11 @@ public static class DemoLevel
                 Object.Instantiate(tile, new Vector3(x, 0f, z), Quaternion.identity).name = $"Tile {x},{z}";
 
         Object.Instantiate(Resources.Load<Player>("Prefabs/Player"), new Vector3(1f, 0f, 0f), Quaternion.identity);
+        Object.Instantiate(Resources.Load<EndStageTrigger>("Prefabs/EndStageTrigger"), new Vector3(1f, 0f, 5f), Quaternion.identity);
 
         var zombie = Object.Instantiate(Resources.Load<Zombie>("Prefabs/Zombie"), new Vector3(1f, 0f, 2f), Quaternion.identity);
         zombie.brainLoop = ZombieLoop.Create(ZombieAction.Walk(1));
-
-        Object.Instantiate(Resources.Load<EndStageTrigger>("Prefabs/EndStageTrigger"), new Vector3(1f, 0f, 5f), Quaternion.identity);
-
-        new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
-
-        var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-        context.ScriptableObjectInstallers = new List<ScriptableObjectInstaller> { ScriptableObject.CreateInstance<GameplayContext>() };
+        return zombie;
     }
 
     /// <summary>

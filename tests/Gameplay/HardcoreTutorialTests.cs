@@ -53,24 +53,6 @@ public class HardcoreTutorialTests
         CollectionAssert.IsEmpty(errors);
     }
 
-    // DemoLevel's corridor: 3 x 6 tiles, the player at (1, 0), a zombie at (1, 2) walking away a
-    // tile a turn, the exit at (1, 5); with the camera, the HUD and the menu manager.
-    static Zombie Corridor()
-    {
-        var camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" };
-        camera.transform.position = new Vector3(1f, 10f, -3f);
-        camera.transform.LookAt(new Vector3(1f, 0f, 3f));
-        new GameObject("MenuManager", typeof(MenuManager));
-        Object.Instantiate(Resources.Load<GameObject>("Menus/InGameUI"));
-        var tile = Resources.Load<Tile>("Prefabs/Tile");
-        for (var x = 0; x < 3; x++)
-            for (var z = 0; z < 6; z++)
-                Object.Instantiate(tile, At(x, z), Quaternion.identity);
-        Object.Instantiate(Resources.Load<Player>("Prefabs/Player"), At(1, 0), Quaternion.identity);
-        Object.Instantiate(Resources.Load<EndStageTrigger>("Prefabs/EndStageTrigger"), At(1, 5), Quaternion.identity);
-        return AddZombie(At(1, 2));
-    }
-
     static Zombie AddZombie(Vector3 at)
     {
         var zombie = Object.Instantiate(Resources.Load<Zombie>("Prefabs/Zombie"), at, Quaternion.identity);
@@ -82,7 +64,7 @@ public class HardcoreTutorialTests
     {
         Host.RegisterScene(HardcoreLevel, () =>
         {
-            Corridor();
+            DemoLevel.BuildCorridor();
             var challenge = ScriptableObject.CreateInstance<HardcoreChallengeData>();
             challenge.maxTurns = maxTurns;
             challenge.maxTimeInSeconds = seconds;
@@ -100,7 +82,7 @@ public class HardcoreTutorialTests
     {
         Host.RegisterScene("Tutorial", () =>
         {
-            var zombie = Corridor();
+            var zombie = DemoLevel.BuildCorridor();
             new GameObject("TutorialGameManager").AddComponent<TutorialGameManager>().Set("fadeImage", UiPrefab.Image(null, "Fade"));
             var controller = new GameObject("TutorialController").AddComponent<TutorialController>();
             if (secondZombie)

@@ -49,11 +49,7 @@ public class LevelPlayTests
         Host.SetBuildScenes(ScenesFromBuildSettings.scenes);
         Host.RegisterScene(DemoLevel.SceneName, () =>
         {
-            var camera = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener), typeof(CameraController)) { tag = "MainCamera" };
-            camera.transform.position = new Vector3(1f, 10f, -3f);
-            camera.transform.LookAt(V(1, 3));
-            new GameObject("MenuManager", typeof(MenuManager));
-            Object.Instantiate(Resources.Load<GameObject>("Menus/InGameUI"));
+            DemoLevel.BuildCameraAndHud();
             for (var z = 0; z < rows.Length; z++)
                 for (var x = 0; x < rows[z].Length; x++)
                 {
