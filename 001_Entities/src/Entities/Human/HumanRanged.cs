@@ -217,6 +217,7 @@ namespace Entities.Human {
                         // reaches zero, and the turn is still spent.
                         if ((stunCount -= 1) <= 0) {
                             anim.Stunned(false);
+                            icons.ShowStunIcon(false);
                         }
 
                         return Observable.ReturnUnit().Subscribe(observer);
@@ -397,12 +398,14 @@ namespace Entities.Human {
             base.OnStoreTurnData(hashtable);
             // Helmet state is stored per turn so rewinding past a shot restores it.
             hashtable["helmetEnabled"] = selfHelmetGameObject.activeSelf;
+            hashtable["stunCount"] = stunCount;
             SaveTurnUtility.SaveAnimationData(hashtable, animator);
         }
 
         protected override void OnRewindTurn(Hashtable hashtable) {
             base.OnRewindTurn(hashtable);
             selfHelmetGameObject.SetActive((bool) hashtable["helmetEnabled"]);
+            stunCount = (int) hashtable["stunCount"];
             // When the rewound state has the helmet back on, the dropped copy is removed so it
             // doesn't exist twice.
             if (selfHelmetGameObject.activeSelf) {
@@ -415,6 +418,7 @@ namespace Entities.Human {
             // transform.
             skipTurn.Save();
             icons.HideAll();
+            icons.ShowStunIcon(isStunned);
             SaveTurnUtility.RestoreAnimationState(hashtable, animator);
         }
 

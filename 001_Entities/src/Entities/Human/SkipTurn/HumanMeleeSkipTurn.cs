@@ -55,6 +55,7 @@ namespace Entities.Human.SkipTurn {
                     data.playerHasDetected = true;
                     // Guard ends one tile short of the player along its previous facing.
                     data.position = playerInstance.position - prevTurnData.forward;
+                    data.eulerAngles = prevTurnData.eulerAngles;
                     Log("Skip Turn: Detected on forward");
                 }
             }
