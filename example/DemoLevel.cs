@@ -17,10 +17,19 @@ public static class DemoLevel
     public static void Build()
     {
         BuildCorridor();
-        new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
+        BuildStoryManagers();
+    }
+
+    /// <summary>
+    /// What runs a story level: its GameManager, and the SceneContext that installs GameplayContext.
+    /// </summary>
+    public static GameManager BuildStoryManagers()
+    {
+        var gameManager = new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
 
         var context = new GameObject("SceneContext").AddComponent<SceneContext>();
         context.ScriptableObjectInstallers = new List<ScriptableObjectInstaller> { ScriptableObject.CreateInstance<GameplayContext>() };
+        return gameManager;
     }
 
     /// <summary>
@@ -65,8 +74,16 @@ public static class DemoLevel
     public static void Load()
     {
         Host.Reset();
+        Load(Build);
+    }
+
+    /// <summary>
+    /// Loads content as the level's scene and waits until the player has control.
+    /// </summary>
+    public static void Load(System.Action content)
+    {
         Host.SetBuildScenes(ScenesFromBuildSettings.scenes);
-        Host.RegisterScene(SceneName, Build);
+        Host.RegisterScene(SceneName, content);
         Host.LoadScene(SceneName);
         // The game manager holds the player back on Start and hands it control once the camera has
         // shown the level.

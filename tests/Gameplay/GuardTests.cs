@@ -7,7 +7,6 @@ using Entities.Human;
 using NUnit.Framework;
 using SdkIntegration;
 using UnityEngine;
-using UnityEngine.Playables;
 using Zenject;
 using Object = UnityEngine.Object;
 using Rot = Entities.Human.Loop.RotateDirection;
@@ -38,8 +37,7 @@ public class GuardTests
     static Human_V2[] Load(params string[] rows)
     {
         var guards = new List<Human_V2>();
-        Host.SetBuildScenes(ScenesFromBuildSettings.scenes);
-        Host.RegisterScene(DemoLevel.SceneName, () =>
+        DemoLevel.Load(() =>
         {
             DemoLevel.BuildCameraAndHud();
             for (var z = 0; z < rows.Length; z++)
@@ -51,13 +49,9 @@ public class GuardTests
                     if (i < 7 && Object.Instantiate(Resources.Load<GameObject>("Prefabs/" + "Player HumanMelee HumanMelee HumanRanged Zombie BoxDraggable Brick".Split()[i]),
                             V(x, z), Quaternion.Euler(0f, i == 2 ? 0f : 180f, 0f)).GetComponent<Human_V2>() is Human_V2 guard) guards.Add(guard);
                 }
-            new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
-            new GameObject("SceneContext").AddComponent<SceneContext>().ScriptableObjectInstallers =
-                new List<ScriptableObjectInstaller> { ScriptableObject.CreateInstance<GameplayContext>() };
+            DemoLevel.BuildStoryManagers();
         });
-        Host.LoadScene(DemoLevel.SceneName);
-        Host.Frame();
-        Assert.IsTrue(Host.RunUntil(() => Player.enabled, 10f));
+        Assert.IsTrue(Player.enabled);
         return guards.ToArray();
     }
 

@@ -10,7 +10,6 @@ using Menus.InGame;
 using NUnit.Framework;
 using SdkIntegration;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -46,8 +45,7 @@ public class LevelPlayTests
     // none), 'Z' one on a cracked breakable tile, 'x' a box, 'k' a brick.
     static void Load(ZombieAction brain, Action extra, params string[] rows)
     {
-        Host.SetBuildScenes(ScenesFromBuildSettings.scenes);
-        Host.RegisterScene(DemoLevel.SceneName, () =>
+        DemoLevel.Load(() =>
         {
             DemoLevel.BuildCameraAndHud();
             for (var z = 0; z < rows.Length; z++)
@@ -63,13 +61,9 @@ public class LevelPlayTests
                     if (brain != null && i is 1 or 2) go.GetComponent<Zombie>().brainLoop = ZombieLoop.Create(brain);
                 }
             extra?.Invoke();
-            new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
-            new GameObject("SceneContext").AddComponent<SceneContext>().ScriptableObjectInstallers =
-                new List<ScriptableObjectInstaller> { ScriptableObject.CreateInstance<GameplayContext>() };
+            DemoLevel.BuildStoryManagers();
         });
-        Host.LoadScene(DemoLevel.SceneName);
-        Host.Frame();
-        Assert.IsTrue(Host.RunUntil(() => Player.enabled, 10f));
+        Assert.IsTrue(Player.enabled);
     }
 
     // Presses on the player's tile and drags over the tiles, calling after at each; no release.
