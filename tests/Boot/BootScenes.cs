@@ -89,12 +89,7 @@ public static class BootScenes
 /// </summary>
 public abstract class BootFixture
 {
-    protected readonly List<string> errors = new List<string>();
-
-    void OnLog(string message, string stack, LogType type)
-    {
-        if (type == LogType.Exception || type == LogType.Error) errors.Add(message);
-    }
+    protected LoggedErrors errors;
 
     [SetUp]
     public void Install()
@@ -104,15 +99,14 @@ public abstract class BootFixture
         System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "CloudServices.json"));
         GooglePlayDownloader.MainObbInstalled = true;
         NewRun();
-        errors.Clear();
-        Application.logMessageReceived += OnLog;
+        errors = new LoggedErrors();
         BootScenes.Register();
     }
 
     [TearDown]
     public void Quit()
     {
-        Application.logMessageReceived -= OnLog;
+        errors.Dispose();
         Host.Reset();
         NewRun();
         CollectionAssert.IsEmpty(errors);

@@ -22,19 +22,13 @@ public class HardcoreTutorialTests
 {
     const string HardcoreLevel = "Chapter 1 Hardcore 1";
     Inventory saved;
-    readonly List<string> errors = new List<string>();
-
-    void OnLog(string message, string stack, LogType type)
-    {
-        if (type == LogType.Exception || type == LogType.Error) errors.Add(message);
-    }
+    LoggedErrors errors;
 
     [SetUp]
     public void SetUp()
     {
         Host.Reset();
-        errors.Clear();
-        Application.logMessageReceived += OnLog;
+        errors = new LoggedErrors();
         PlayerPrefs.DeleteAll();
         Host.SetBuildScenes(ScenesFromBuildSettings.scenes);
         saved = Dependency.GetInventory();
@@ -48,7 +42,7 @@ public class HardcoreTutorialTests
     [TearDown]
     public void TearDown()
     {
-        Application.logMessageReceived -= OnLog;
+        errors.Dispose();
         Host.Reset();
         CollectionAssert.IsEmpty(errors);
     }

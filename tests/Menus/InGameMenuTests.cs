@@ -20,21 +20,15 @@ using Object = UnityEngine.Object;
 public class InGameMenuTests
 {
     const string Level = "Chapter 1 Level 1";
-    readonly List<string> errors = new List<string>();
+    LoggedErrors errors;
     Inventory saved;
-
-    void OnLog(string message, string stack, LogType type)
-    {
-        if (type == LogType.Exception || type == LogType.Error) errors.Add(message);
-    }
 
     [SetUp]
     public void SetUp()
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
-        errors.Clear();
-        Application.logMessageReceived += OnLog;
+        errors = new LoggedErrors();
         Host.SetBuildScenes(Resources.Load<ScenesFromBuildSettings>(ScenesFromBuildSettings.SAVE_PATH).cachedScenesNames);
         saved = Dependency.GetInventory();
         saved.hasInfiniteLives = false;
@@ -46,7 +40,7 @@ public class InGameMenuTests
     [TearDown]
     public void TearDown()
     {
-        Application.logMessageReceived -= OnLog;
+        errors.Dispose();
         Host.Reset();
         CollectionAssert.IsEmpty(errors);
     }
