@@ -6,10 +6,9 @@ using UnityEngine;
 
 public class AndroidPermissionCallback
 {
-    readonly Action<string> onGranted, onDenied;
-    public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback) { onGranted = onGrantedCallback; onDenied = onDeniedCallback; }
+    readonly Action<string> onGranted;
+    public AndroidPermissionCallback(Action<string> onGrantedCallback, Action<string> onDeniedCallback) { onGranted = onGrantedCallback; }
     public virtual void OnPermissionGranted(string permissionName) => onGranted?.Invoke(permissionName);
-    public virtual void OnPermissionDenied(string permissionName) => onDenied?.Invoke(permissionName);
 }
 
 public static class AndroidPermissionsManager

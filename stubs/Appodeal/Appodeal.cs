@@ -1,6 +1,5 @@
 // Stand-in for the Appodeal SDK (AppodealAds.Unity.Api.Appodeal): a rewarded video loads a frame after initialize; a
 // shown ad plays for Appodeal.AdSeconds of unscaled simulated time and is reported watched (finished, closed(true)).
-using System.Collections.Generic;
 using AppodealAds.Unity.Common;
 using UnityEngine;
 
@@ -12,9 +11,6 @@ namespace AppodealAds.Unity.Api
 
         // Host-facing switches and record.
         public static float AdSeconds = 5f;
-        public static int RewardAmount = 1;
-        public static string RewardName = "reward";
-        public static readonly List<string> DisabledNetworks = new List<string>();
         public static int ShownCount { get; private set; }
         public static bool IsShowing => showing >= 0;
 
@@ -26,10 +22,10 @@ namespace AppodealAds.Unity.Api
         static Appodeal()
         {
             Host.Updated += Update;
-            Host.WorldReset += () => { initialized = 0; loaded = loading = false; showing = -1; listener = null; ShownCount = 0; DisabledNetworks.Clear(); };
+            Host.WorldReset += () => { initialized = 0; loaded = loading = false; showing = -1; listener = null; ShownCount = 0; };
         }
 
-        public static void disableNetwork(string network, int adTypes) => DisabledNetworks.Add(network);
+        public static void disableNetwork(string network, int adTypes) { }
 
         public static void initialize(string appKey, int adTypes)
         {
@@ -57,7 +53,7 @@ namespace AppodealAds.Unity.Api
             if (showing < AdSeconds - 1e-4f) return;
             showing = -1;
             loading = true;
-            listener?.onRewardedVideoFinished(RewardAmount, RewardName);
+            listener?.onRewardedVideoFinished(1, "reward");
             listener?.onRewardedVideoClosed(true);
         }
     }

@@ -9,13 +9,13 @@ namespace DG.Tweening
         static Vector3 Lerp(Vector3 a, Vector3 b, float f) => a + (b - a) * f;
         static float Lerp(float a, float b, float f) => a + (b - a) * f;
 
-        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration)
             => Tweener.Of(t, duration, () => t.position, v => t.position = v, endValue, Lerp);
 
-        public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveX(this Transform t, float endValue, float duration)
             => Tweener.Of(t, duration, () => t.position.x, x => { var p = t.position; p.x = x; t.position = p; }, endValue, Lerp);
 
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration)
             => Tweener.Of(t, duration, () => t.localPosition, v => t.localPosition = v, endValue, Lerp);
 
         // Fast takes the shortest turn to the end rotation; FastBeyond360 turns through the full euler difference.
@@ -27,7 +27,7 @@ namespace DG.Tweening
         }
 
         // The end rotation is taken when the tween starts; with a constraint only that axis turns.
-        public static Tweener DOLookAt(this Transform t, Vector3 towards, float duration, AxisConstraint axisConstraint = AxisConstraint.None, Vector3? up = null)
+        public static Tweener DOLookAt(this Transform t, Vector3 towards, float duration, AxisConstraint axisConstraint = AxisConstraint.None)
         {
             Quaternion start = default, end = default;
             return new Tweener(t, duration, () =>
@@ -35,7 +35,7 @@ namespace DG.Tweening
                 start = t.rotation;
                 var dir = towards - t.position;
                 if (dir == Vector3.zero) { end = start; return; }
-                var e = Quaternion.LookRotation(dir, up ?? Vector3.up).eulerAngles;
+                var e = Quaternion.LookRotation(dir, Vector3.up).eulerAngles;
                 var s = start.eulerAngles;
                 if (axisConstraint == AxisConstraint.X) e = new Vector3(e.x, s.y, s.z);
                 else if (axisConstraint == AxisConstraint.Y) e = new Vector3(s.x, e.y, s.z);

@@ -5,7 +5,6 @@ using UnityEngine;
 
 namespace DG.Tweening.Core
 {
-    public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 }
 

@@ -18,11 +18,9 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        public static void Kill(this Tween t, bool complete = false)
+        public static void Kill(this Tween t)
         {
-            if (t == null || !t.active) return;
-            if (complete && t.loops >= 0) t.Goto(t.LoopDuration * t.loops);
-            TweenManager.Kill(t);
+            if (t != null && t.active) TweenManager.Kill(t);
         }
 
         // Waits until the tween completes or is killed.

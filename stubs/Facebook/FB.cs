@@ -14,24 +14,21 @@ namespace Facebook.Unity
         string RawResult { get; }
     }
     public interface ILoginResult : IResult { }
-    public interface IAppLinkResult : IResult { string Url { get; } }
+    public interface IAppLinkResult : IResult { }
     public interface IPayResult : IResult { }
 
     sealed class Result : ILoginResult, IAppLinkResult, IPayResult
     {
         public string Error { get; set; }
         public string RawResult { get; set; }
-        public string Url { get; set; } = string.Empty;
     }
 
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
-        // Host-facing: the permissions granted at the last login.
-        public static readonly List<string> Permissions = new List<string>();
 
-        static FB() { Host.WorldReset += () => { IsInitialized = IsLoggedIn = false; Permissions.Clear(); }; }
+        static FB() { Host.WorldReset += () => IsInitialized = IsLoggedIn = false; }
 
         static void Require() { if (!IsInitialized) throw new InvalidOperationException("FB.Init() has not been called."); }
 
@@ -44,10 +41,8 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             Require();
-            Permissions.Clear();
-            if (permissions != null) Permissions.AddRange(permissions);
             IsLoggedIn = true;
-            callback?.Invoke(new Result { RawResult = "{\"granted_permissions\":\"" + string.Join(",", Permissions) + "\"}" });
+            callback?.Invoke(new Result { RawResult = "{\"granted_permissions\":\"" + string.Join(",", permissions ?? new string[0]) + "\"}" });
         }
 
         public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)

@@ -21,13 +21,11 @@ namespace Firebase.Analytics
     {
         // Host-facing: one entry per call, e.g. "LogEvent gameplay stage_completed=2", cleared by Host.Reset.
         public static readonly List<string> Logged = new List<string>();
-        public static string UserId { get; private set; }
-        public static string CurrentScreen { get; private set; }
         public static readonly Dictionary<string, string> UserProperties = new Dictionary<string, string>();
 
         static FirebaseAnalytics()
         {
-            Host.WorldReset += () => { Logged.Clear(); UserProperties.Clear(); UserId = CurrentScreen = null; };
+            Host.WorldReset += () => { Logged.Clear(); UserProperties.Clear(); };
         }
 
         static void Record(string entry)
@@ -40,11 +38,10 @@ namespace Firebase.Analytics
         public static void LogEvent(string name, string parameterName, string parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
         public static void LogEvent(string name, string parameterName, double parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
         public static void LogEvent(string name, string parameterName, int parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
-        public static void LogEvent(string name, string parameterName, long parameterValue) => LogEvent(name, new Parameter(parameterName, parameterValue));
         public static void LogEvent(string name, params Parameter[] parameters) => Record("LogEvent " + name + " " + string.Join(" ", parameters.Select(p => p.ToString())));
 
-        public static void SetUserId(string userId) { UserId = userId; Record("SetUserId " + userId); }
+        public static void SetUserId(string userId) => Record("SetUserId " + userId);
         public static void SetUserProperty(string name, string property) { UserProperties[name] = property; Record("SetUserProperty " + name + "=" + property); }
-        public static void SetCurrentScreen(string screenName, string screenClass) { CurrentScreen = screenName; Record("SetCurrentScreen " + screenName + " " + screenClass); }
+        public static void SetCurrentScreen(string screenName, string screenClass) => Record("SetCurrentScreen " + screenName + " " + screenClass);
     }
 }

@@ -14,7 +14,7 @@ public static class Tenjin
 
     public static BaseTenjin getInstance(string apiKey)
     {
-        if (!instances.TryGetValue(apiKey, out var t)) instances[apiKey] = t = new BaseTenjin(apiKey);
+        if (!instances.TryGetValue(apiKey, out var t)) instances[apiKey] = t = new BaseTenjin();
         return t;
     }
 
@@ -27,9 +27,6 @@ public static class Tenjin
 
 public class BaseTenjin
 {
-    public string apiKey { get; }
-    internal BaseTenjin(string apiKey) { this.apiKey = apiKey; }
-
     public void Connect() => Tenjin.Send("Connect");
 
     public void Transaction(string productId, string currencyCode, int quantity, double unitPrice, string transactionId, string receipt, string signature)

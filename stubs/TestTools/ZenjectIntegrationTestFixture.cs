@@ -44,12 +44,6 @@ namespace Zenject
             Container.Inject(this);
         }
 
-        protected void SkipInstall()
-        {
-            PreInstall();
-            PostInstall();
-        }
-
         [TearDown]
         public virtual void Teardown()
         {

@@ -30,9 +30,9 @@ namespace UniRx
             });
         }
 
-        public static IObservable<long> TimerFrame(int dueTimeFrameCount, FrameCountType frameCountType = FrameCountType.Update)
+        public static IObservable<long> TimerFrame(int dueTimeFrameCount)
         {
-            return FrameStream<long>(frameCountType, o =>
+            return FrameStream<long>(FrameCountType.Update, o =>
             {
                 var frame = 0;
                 return () =>
@@ -46,7 +46,7 @@ namespace UniRx
         }
 
         // Every frameCount frames, emits the latest value if a new one came.
-        public static IObservable<T> SampleFrame<T>(this IObservable<T> source, int frameCount, FrameCountType frameCountType = FrameCountType.Update) => Create<T>(o =>
+        public static IObservable<T> SampleFrame<T>(this IObservable<T> source, int frameCount) => Create<T>(o =>
         {
             var cancel = new BooleanDisposable();
             var latest = default(T);
@@ -54,7 +54,7 @@ namespace UniRx
             var frames = 0;
             var subscription = source.Subscribe(x => { latest = x; updated = true; },
                 e => { cancel.Dispose(); o.OnError(e); }, () => { cancel.Dispose(); o.OnCompleted(); });
-            FrameLoop.Add(frameCountType, () =>
+            FrameLoop.Add(FrameCountType.Update, () =>
             {
                 if (cancel.IsDisposed) return false;
                 if (++frames < frameCount) return true;

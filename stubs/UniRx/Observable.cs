@@ -11,7 +11,6 @@ namespace UniRx
     public static partial class Observable
     {
         public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => Rx.Create(subscribe);
-        public static IObservable<T> Defer<T>(Func<IObservable<T>> observableFactory) => Rx.Defer(observableFactory);
         public static IObservable<T> Empty<T>() => Rx.Empty<T>();
         public static IObservable<T> Return<T>(T value) => Rx.Return(value);
         public static IObservable<Unit> ReturnUnit() => Rx.Return(Unit.Default);

@@ -8,7 +8,6 @@ namespace UniRx
     public sealed class Subject<T> : IObserver<T>, IObservable<T>, IDisposable
     {
         readonly System.Reactive.Subjects.Subject<T> inner = new System.Reactive.Subjects.Subject<T>();
-        public bool HasObservers => inner.HasObservers;
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error);
         public void OnCompleted() => inner.OnCompleted();
@@ -21,8 +20,6 @@ namespace UniRx
     {
         T value;
         [NonSerialized] System.Reactive.Subjects.Subject<T> changed;
-        public ReactiveProperty() { }
-        public ReactiveProperty(T initialValue) { value = initialValue; }
         public T Value
         {
             get => value;
@@ -43,18 +40,12 @@ namespace UniRx
     }
 
     [Serializable]
-    public class IntReactiveProperty : ReactiveProperty<int>
-    {
-        public IntReactiveProperty() { }
-        public IntReactiveProperty(int initialValue) : base(initialValue) { }
-    }
+    public class IntReactiveProperty : ReactiveProperty<int> { }
 
     [Serializable]
     public class ReactiveCollection<T> : Collection<T>
     {
         [NonSerialized] System.Reactive.Subjects.Subject<int> countChanged;
-        public ReactiveCollection() { }
-        public ReactiveCollection(IEnumerable<T> collection) : base(new List<T>(collection)) { }
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); countChanged?.OnNext(Count); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); countChanged?.OnNext(Count); }
         protected override void ClearItems()

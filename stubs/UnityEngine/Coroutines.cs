@@ -11,7 +11,6 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
         internal int m_WaitFrame;
@@ -37,37 +36,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public partial class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        double m_Until = -1;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Until < 0) m_Until = Time.s_Unscaled + waitTime;
-                if (Time.s_Unscaled + 1e-6 < m_Until) return true;
-                m_Until = -1;
-                return false;
-            }
-        }
-    }
-
-    public sealed partial class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     internal static class Coroutines
     {
         internal enum Phase { Fixed, Update, EndOfFrame }
@@ -76,7 +44,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_Owner = owner, m_Root = routine };
+            var co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             s_Running.Add(co);
             Advance(co);
@@ -150,12 +118,6 @@ namespace UnityEngine
                 if (co.m_Owner.m_Destroyed) { Finish(co); continue; }
                 if (Ready(co, phase)) { co.m_Wait = null; Advance(co); }
             }
-        }
-
-        internal static void Stop(MonoBehaviour owner, Coroutine co, IEnumerator routine)
-        {
-            foreach (var c in s_Running.Where(c => c.m_Owner == owner).ToArray())
-                if (c == co || routine != null && c.m_Root == routine) Finish(c);
         }
 
         internal static void StopAll(MonoBehaviour owner)

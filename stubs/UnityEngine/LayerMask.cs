@@ -21,7 +21,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
         public static int NameToLayer(string layerName) => Array.FindIndex(s_Names, n => !string.IsNullOrEmpty(n) && n == layerName);
         public static int GetMask(params string[] layerNames)
         {

@@ -1,5 +1,5 @@
 // Stand-in for VoxelBusters Native Plugins cloud key-value store (VoxelBusters.NativePlugins.CloudServices): the cloud is a
-// JSON file (CloudServices.StoreFile, default <persistentDataPath>/CloudServices.json) written on every change; Synchronise
+// JSON file (<persistentDataPath>/CloudServices.json) written on every change; Synchronise
 // re-reads it and reports keys another device changed (host edits of the file) through KeyValueStoreDidChangeExternallyEvent.
 using System;
 using System.Collections;
@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
-    public enum eCloudDataStoreValueChangeReason { SERVER, INITIAL_SYNC, QUOTA_VIOLATION, STORE_ACCOUNT }
+    public enum eCloudDataStoreValueChangeReason { SERVER }
 
     public class CloudServices
     {
@@ -23,9 +23,6 @@ namespace VoxelBusters.NativePlugins
         public static event SynchroniseCompletion KeyValueStoreDidSynchroniseEvent;
         public static event KeyValueStoreChangedExternallyResponse KeyValueStoreDidChangeExternallyEvent;
 
-        // Host-facing: the file that plays the cloud; null means <Application.persistentDataPath>/CloudServices.json.
-        public static string StoreFile { get; set; }
-
         Dictionary<string, object> values;
         string path;
 
@@ -33,7 +30,7 @@ namespace VoxelBusters.NativePlugins
 
         public void Initialise()
         {
-            path = StoreFile ?? Path.Combine(Application.persistentDataPath, "CloudServices.json");
+            path = Path.Combine(Application.persistentDataPath, "CloudServices.json");
             values = Load(path);
             KeyValueStoreDidInitialiseEvent?.Invoke(true);
         }

@@ -2,7 +2,6 @@
 // is recorded in Sharing.Shown and reported closed.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
@@ -32,8 +31,6 @@ namespace VoxelBusters.NativePlugins
 
     public class UI
     {
-        // The screen point an iPad popover would point at.
-        public Vector2 PopoverPoint { get; private set; }
-        public void SetPopoverPointAtLastTouchPosition() => PopoverPoint = Input.mousePosition;
+        public void SetPopoverPointAtLastTouchPosition() { }
     }
 }

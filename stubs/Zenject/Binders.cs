@@ -34,8 +34,7 @@ namespace Zenject
             Info.ConcreteId = concreteId;
             return this;
         }
-        public NonLazyBinder AsSingle() { return Scope(ScopeKind.Single); }
-        public NonLazyBinder AsSingle(object concreteId) { return Scope(ScopeKind.Single, concreteId); }
+        public NonLazyBinder AsSingle(object concreteId = null) { return Scope(ScopeKind.Single, concreteId); }
         public NonLazyBinder AsCached() { return Scope(ScopeKind.Cached); }
         public NonLazyBinder AsTransient() { return Scope(ScopeKind.Transient); }
     }

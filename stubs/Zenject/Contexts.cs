@@ -97,7 +97,6 @@ namespace Zenject
         }
 
         protected virtual void OnDestroy() { kernel?.Dispose(); }
-        protected void OnApplicationQuit() { kernel?.Dispose(); }
     }
 
     public class ProjectContext : Context

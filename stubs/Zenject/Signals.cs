@@ -7,17 +7,8 @@ namespace Zenject
 {
     public interface ISignal { }
 
-    public class SignalManager
-    {
-        readonly List<ISignal> signals = new List<ISignal>();
-        internal void Register(ISignal signal) { signals.Add(signal); }
-    }
-
-    public abstract class SignalBase : ISignal
-    {
-        [Inject]
-        void Construct([InjectOptional] SignalManager manager) { manager?.Register(this); }
-    }
+    // Bound by the entity test base; the stand-in signals need nothing from it.
+    public class SignalManager { }
 
     // Listeners and AsObservable subscribers of one signal, called in subscription order.
     internal sealed class SignalStream<T> : IObservable<T>
@@ -40,7 +31,7 @@ namespace Zenject
         }
     }
 
-    public abstract class Signal<TDerived> : SignalBase where TDerived : Signal<TDerived>
+    public abstract class Signal<TDerived> : ISignal where TDerived : Signal<TDerived>
     {
         readonly List<Action> listeners = new List<Action>();
         readonly SignalStream<Unit> stream = new SignalStream<Unit>();
@@ -53,38 +44,32 @@ namespace Zenject
             stream.Next(Unit.Default);
         }
         public static TDerived operator +(Signal<TDerived> signal, Action listener) { signal.Listen(listener); return (TDerived)signal; }
-        public static TDerived operator -(Signal<TDerived> signal, Action listener) { signal.Unlisten(listener); return (TDerived)signal; }
     }
 
-    public abstract class Signal<TDerived, TParam1> : SignalBase where TDerived : Signal<TDerived, TParam1>
+    public abstract class Signal<TDerived, TParam1> : ISignal where TDerived : Signal<TDerived, TParam1>
     {
         readonly List<Action<TParam1>> listeners = new List<Action<TParam1>>();
         readonly SignalStream<TParam1> stream = new SignalStream<TParam1>();
         public IObservable<TParam1> AsObservable => stream;
         public void Listen(Action<TParam1> listener) { listeners.Add(listener); }
-        public void Unlisten(Action<TParam1> listener) { listeners.Remove(listener); }
         public void Fire(TParam1 p1)
         {
             foreach (var l in listeners.ToArray()) l(p1);
             stream.Next(p1);
         }
         public static TDerived operator +(Signal<TDerived, TParam1> signal, Action<TParam1> listener) { signal.Listen(listener); return (TDerived)signal; }
-        public static TDerived operator -(Signal<TDerived, TParam1> signal, Action<TParam1> listener) { signal.Unlisten(listener); return (TDerived)signal; }
     }
 
-    public abstract class Signal<TDerived, TParam1, TParam2> : SignalBase where TDerived : Signal<TDerived, TParam1, TParam2>
+    public abstract class Signal<TDerived, TParam1, TParam2> : ISignal where TDerived : Signal<TDerived, TParam1, TParam2>
     {
         readonly List<Action<TParam1, TParam2>> listeners = new List<Action<TParam1, TParam2>>();
         readonly SignalStream<(TParam1 Item1, TParam2 Item2)> stream = new SignalStream<(TParam1, TParam2)>();
         public IObservable<(TParam1 Item1, TParam2 Item2)> AsObservable => stream;
         public void Listen(Action<TParam1, TParam2> listener) { listeners.Add(listener); }
-        public void Unlisten(Action<TParam1, TParam2> listener) { listeners.Remove(listener); }
         public void Fire(TParam1 p1, TParam2 p2)
         {
             foreach (var l in listeners.ToArray()) l(p1, p2);
             stream.Next((p1, p2));
         }
-        public static TDerived operator +(Signal<TDerived, TParam1, TParam2> signal, Action<TParam1, TParam2> listener) { signal.Listen(listener); return (TDerived)signal; }
-        public static TDerived operator -(Signal<TDerived, TParam1, TParam2> signal, Action<TParam1, TParam2> listener) { signal.Unlisten(listener); return (TDerived)signal; }
     }
 }

@@ -3,10 +3,10 @@ using System;
 
 namespace Sirenix.OdinInspector
 {
-    public enum ButtonSizes { Small = 0, Medium = 22, Large = 31, Gigantic = 62 }
-    public enum InfoMessageType { None, Info, Warning, Error }
-    public enum TitleAlignments { Left, Centered, Right, Split }
-    public enum InlineEditorModes { GUIOnly, GUIAndHeader, GUIAndPreview, SmallPreview, LargePreview, FullEditor }
+    public enum ButtonSizes { Small = 0, Medium = 22 }
+    public enum InfoMessageType { Error }
+    public enum TitleAlignments { Left }
+    public enum InlineEditorModes { GUIOnly, SmallPreview, LargePreview }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public abstract class OdinAttribute : Attribute { }
@@ -70,11 +70,7 @@ namespace Sirenix.OdinInspector
         public ValidateInputAttribute(string condition, string defaultMessage = null, InfoMessageType messageType = InfoMessageType.Error) { }
     }
 
-    public struct ValueDropdownItem<T>
-    {
-        public string Text;
-        public T Value;
-    }
+    public struct ValueDropdownItem<T> { }
 
     public class ValueDropdownList<T> : System.Collections.Generic.List<ValueDropdownItem<T>> { }
 }

@@ -24,23 +24,14 @@ namespace Sirenix.Serialization
         bool ReadInt32(out int value);
     }
 
-    public interface IFormatter
-    {
-        Type SerializedType { get; }
-        void Serialize(object value, IDataWriter writer);
-        object Deserialize(IDataReader reader);
-    }
-
-    public interface IFormatter<T> : IFormatter
+    public interface IFormatter<T>
     {
         void Serialize(T value, IDataWriter writer);
-        new T Deserialize(IDataReader reader);
+        T Deserialize(IDataReader reader);
     }
 
     public abstract class MinimalBaseFormatter<T> : IFormatter<T>
     {
-        public Type SerializedType => typeof(T);
-
         public T Deserialize(IDataReader reader)
         {
             T value = typeof(T).IsValueType ? default : (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
@@ -49,8 +40,6 @@ namespace Sirenix.Serialization
         }
 
         public void Serialize(T value, IDataWriter writer) => Write(ref value, writer);
-        void IFormatter.Serialize(object value, IDataWriter writer) => Serialize((T)value, writer);
-        object IFormatter.Deserialize(IDataReader reader) => Deserialize(reader);
 
         protected abstract void Read(ref T value, IDataReader reader);
         protected abstract void Write(ref T value, IDataWriter writer);

@@ -8,21 +8,14 @@ namespace UniRx.Triggers
     {
         public class OnStateInfo
         {
-            public Animator Animator { get; private set; }
             public AnimatorStateInfo StateInfo { get; private set; }
-            public int LayerIndex { get; private set; }
-            public OnStateInfo(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-            {
-                Animator = animator;
-                StateInfo = stateInfo;
-                LayerIndex = layerIndex;
-            }
+            public OnStateInfo(AnimatorStateInfo stateInfo) { StateInfo = stateInfo; }
         }
 
         [NonSerialized] Subject<OnStateInfo> onStateExit;
 
         public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
-            onStateExit?.OnNext(new OnStateInfo(animator, stateInfo, layerIndex));
+            onStateExit?.OnNext(new OnStateInfo(stateInfo));
 
         public IObservable<OnStateInfo> OnStateExitAsObservable() => onStateExit ?? (onStateExit = new Subject<OnStateInfo>());
     }

@@ -12,7 +12,6 @@ namespace UnityEngine
         [SerializeField] List<AnimationEvent> m_Events = new List<AnimationEvent>();
         public float length { get => m_Length; set => m_Length = value; }
         public AnimationEvent[] events { get => m_Events.ToArray(); set => m_Events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
-        public void AddEvent(AnimationEvent evt) => m_Events.Add(evt);
         public AnimationClip() { }
         public AnimationClip(string name, float length) { this.name = name; m_Length = length; }
     }
@@ -31,8 +30,6 @@ namespace UnityEngine
     public partial class Animation : Behaviour, IEnumerable
     {
         [SerializeField] AnimationClip m_Clip;
-        [SerializeField] List<AnimationClip> m_Clips = new List<AnimationClip>();
-        [SerializeField] List<string> m_ClipNames = new List<string>();
         [NonSerialized] List<AnimationState> m_States;
 
         public Animation() { ModuleRegistry.Add(this); }
@@ -45,24 +42,15 @@ namespace UnityEngine
             {
                 if (m_States != null) return m_States;
                 m_States = new List<AnimationState>();
-                for (int i = 0; i < m_Clips.Count; i++) m_States.Add(new AnimationState { clip = m_Clips[i], name = m_ClipNames[i] });
-                if (m_Clip != null && !m_States.Any(s => s.clip == m_Clip)) m_States.Insert(0, new AnimationState { clip = m_Clip, name = m_Clip.name });
+                if (m_Clip != null) m_States.Add(new AnimationState { clip = m_Clip, name = m_Clip.name });
                 return m_States;
             }
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            m_Clips.Add(clip); m_ClipNames.Add(newName);
-            if (m_States != null) m_States.Add(new AnimationState { clip = clip, name = newName });
-        }
-
-        public int GetClipCount() => States.Count;
         public AnimationState this[string name] => States.FirstOrDefault(s => s.name == name);
         public IEnumerator GetEnumerator() => States.ToList().GetEnumerator();
 
         public bool isPlaying => isActiveAndEnabled && States.Any(s => s.enabled);
-        public bool IsPlaying(string name) => isActiveAndEnabled && (this[name]?.enabled ?? false);
 
         public bool Play() => m_Clip != null && Play(States.First(s => s.clip == m_Clip).name);
         public bool Play(string animation)

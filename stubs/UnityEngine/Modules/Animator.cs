@@ -50,12 +50,10 @@ namespace UnityEngine
     public partial class Animator : Behaviour
     {
         [SerializeField] RuntimeAnimatorController m_Controller;
-        [SerializeField] bool m_ApplyRootMotion = true;
         [SerializeField] float m_Speed = 1f;
         [NonSerialized] Run m_Run;
 
         public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set { m_Controller = value; m_Run = null; } }
-        public bool applyRootMotion { get => m_ApplyRootMotion; set => m_ApplyRootMotion = value; }
         public float speed { get => m_Speed; set => m_Speed = value; }
         public AnimatorControllerParameter[] parameters => m_Controller != null ? m_Controller.parameters.ToArray() : new AnimatorControllerParameter[0];
 
@@ -229,7 +227,7 @@ namespace UnityEngine
             r.time = t1;
             var movers = Behaviours(r, s).Where(b => b.OverridesMove).ToArray();
             if (movers.Length > 0) Call(r, b => b.OnStateMove);
-            else if (m_ApplyRootMotion && (s.move != Vector3.zero || s.turn != 0f))
+            else if (s.move != Vector3.zero || s.turn != 0f)
             {
                 float d = Fraction(s, t1) - Fraction(s, t0);
                 var tr = transform;

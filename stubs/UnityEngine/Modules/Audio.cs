@@ -59,14 +59,13 @@ namespace UnityEngine
             Shots.Add(clip.length);
         }
 
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
         {
             if (clip == null) return;
             var go = new GameObject("One shot audio");
             go.transform.position = position;
             var source = go.AddComponent<AudioSource>();
-            source.clip = clip; source.volume = volume;
+            source.clip = clip;
             source.Play();
             Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
         }

@@ -105,8 +105,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
-        public static bool queriesHitTriggers = true;
 
         static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
@@ -117,7 +115,7 @@ namespace UnityEngine
             for (int i = 0; i < all.Count; i++)
             {
                 if (!(all[i] is Collider c) || !c.m_Enabled || ReferenceEquals(c.m_GameObject, null) || (layerMask & (1 << c.m_GameObject.layer)) == 0) continue;
-                if ((c.isTrigger && !queriesHitTriggers) || !c.Near(origin, dir, maxDistance) || !ModuleRegistry.InScene(c)) continue;
+                if (!c.Near(origin, dir, maxDistance) || !ModuleRegistry.InScene(c)) continue;
                 if (c.Cast(origin, dir, maxDistance, out var d, out var n))
                     hits.Add(new RaycastHit { collider = c, distance = d, normal = n, point = origin + dir * d });
             }

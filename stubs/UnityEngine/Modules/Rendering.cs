@@ -13,14 +13,12 @@ namespace UnityEngine
 
     public partial class Material : Object
     {
-        [SerializeField] Shader m_Shader;
         Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-        public Shader shader { get => m_Shader; set => m_Shader = value; }
-        public Material(Shader shader) { m_Shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
-            m_Shader = source.m_Shader; name = source.name;
+            name = source.name;
             m_Floats = new Dictionary<string, float>(source.m_Floats);
             m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
         }
@@ -42,7 +40,6 @@ namespace UnityEngine
             get => m_Materials.Length > 0 ? m_Materials[0] : null;
             set { if (m_Materials.Length == 0) m_Materials = new Material[1]; else m_Materials = (Material[])m_Materials.Clone(); m_Materials[0] = value; }
         }
-        public Material[] sharedMaterials { get => (Material[])m_Materials.Clone(); set { m_Materials = (Material[])(value ?? new Material[0]).Clone(); m_Instanced = false; } }
 
         // Like Unity, reading material(s) gives this renderer its own copies of the shared materials, once.
         public Material[] materials

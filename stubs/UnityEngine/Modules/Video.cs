@@ -13,7 +13,6 @@ namespace UnityEngine.Video
     {
         public VideoClip clip;
         public bool playOnAwake = true;
-        public bool isLooping;
         public double time { get; private set; }
         public bool isPlaying { get; private set; }
 
@@ -27,9 +26,7 @@ namespace UnityEngine.Video
         {
             if (!isPlaying) return;
             time += Time.deltaTime;
-            if (time < clip.length) return;
-            if (isLooping) time -= clip.length;
-            else Stop();
+            if (time >= clip.length) Stop();
         }
     }
 }

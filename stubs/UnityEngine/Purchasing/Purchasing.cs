@@ -37,17 +37,16 @@ namespace UnityEngine.Purchasing
 
     public partial class ProductMetadata
     {
-        public string localizedPriceString { get; }
         public decimal localizedPrice { get; }
         public string isoCurrencyCode { get; }
-        public ProductMetadata(string priceString, string currencyCode, decimal price) { localizedPriceString = priceString; isoCurrencyCode = currencyCode; localizedPrice = price; }
+        public ProductMetadata(string currencyCode, decimal price) { isoCurrencyCode = currencyCode; localizedPrice = price; }
     }
 
     public partial class Product
     {
         public ProductDefinition definition { get; }
         // Prices as Unity IAP's own fake store reports them.
-        public ProductMetadata metadata { get; } = new ProductMetadata("$0.01", "USD", 0.01m);
+        public ProductMetadata metadata { get; } = new ProductMetadata("USD", 0.01m);
         public bool availableToPurchase { get; internal set; }
         public string transactionID { get; internal set; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { if (d != null) Listeners.Add(d); }
         protected void Remove(Delegate d) { var i = Listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
         protected Delegate[] Snapshot() => listeners == null ? Array.Empty<Delegate>() : listeners.ToArray();
-        public void RemoveAllListeners() => listeners?.Clear();
     }
 
     [Serializable]
