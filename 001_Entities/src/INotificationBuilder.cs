@@ -8,9 +8,7 @@ public interface INotificationBuilder
 {
   NotificationBuilder SetTitle(string title);
   NotificationBuilder SetBody(string body);
-  NotificationBuilder SetIcon(string iconName);
   NotificationBuilder SetFireDate(DateTime fireDate);
-  NotificationBuilder SetRepeatInterval(RepeatInterval repeatInterval);
   NotificationBuilder SetTag(string tag);
   string Build();
 }

@@ -1,5 +1,3 @@
-using System;
-using UniRx;
 using UnityEngine;
 
 /// <summary>
@@ -8,8 +6,6 @@ using UnityEngine;
 /// </summary>
 public class IndexManager : MonoBehaviour
 {
-    public event Action<int> OnIndexChanged;
-
     public int currentIndex { get; private set; }
 
     public void SetIndex(int index)
@@ -19,10 +15,5 @@ public class IndexManager : MonoBehaviour
         {
             indexer.isOn = indexer.indexNumber == index;
         }
-
-        OnIndexChanged?.Invoke(index);
     }
-
-    public IObservable<int> OnIndexChangedAsObservable() =>
-        Observable.FromEvent<int>(e => OnIndexChanged += e, e => OnIndexChanged -= e);
 }

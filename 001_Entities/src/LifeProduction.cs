@@ -25,7 +25,6 @@ public class LifeProduction
 
     public event Action<DateTime> OnProductionBegin;
     public event Action<DateTime> OnAdvanceProduction;
-    public event Action OnProductionFinalize;
 
     public bool isProducing { get; private set; }
     public DateTime productionEndTime { get; private set; }
@@ -76,7 +75,6 @@ public class LifeProduction
         Save();
         inventory.life += livesPerProduction;
         analytics.LogEvent("life_production_finalize");
-        OnProductionFinalize?.Invoke();
         return true;
     }
 
