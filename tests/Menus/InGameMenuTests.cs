@@ -11,7 +11,6 @@ using SdkIntegration;
 using TMPro;
 using UniRx;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenject;
@@ -53,11 +52,10 @@ public class InGameMenuTests
         {
             new GameObject("Main Camera", typeof(Camera), typeof(CameraController)) { tag = "MainCamera" };
             Object.Instantiate(Resources.Load<GameObject>("Prefabs/Player"));
-            var gameManager = new GameObject("GameManager").AddComponent<GameManager>().Set("initialCutscenes", new PlayableDirector[0]);
-            setUp?.Invoke(gameManager);
             new GameObject("MenuManager").AddComponent<MenuManager>();
             Object.Instantiate(Resources.Load<GameObject>("Menus/InGameUI"));
-            new GameObject("SceneContext").AddComponent<SceneContext>().ScriptableObjectInstallers = new[] { ScriptableObject.CreateInstance<GameplayContext>() };
+            var gameManager = DemoLevel.BuildStoryManagers();
+            setUp?.Invoke(gameManager);
         });
         Host.LoadScene(Level);
         Host.RunSeconds(1.2f);
