@@ -144,7 +144,7 @@ public class AudioCameraJobTests
     [Test]
     public void EnvironmentSound_PlaysOnItsTriggersWhileItsConditionHolds()
     {
-        EnvironmentSound groans = null, creak = null;
+        EnvironmentSound groans = null, creak = null, leaving = null;
         var player = Level(() =>
         {
             groans = Ambience("groans", 0.5f, new TimeTrigger { min = 2f, max = 5f }, new ZombieCondition { hasZombieAlive = true });
@@ -152,14 +152,19 @@ public class AudioCameraJobTests
             sensor.isTrigger = true;
             sensor.transform.position = new Vector3(1f, 0.5f, 1f);
             creak = Ambience("creak", 20f, new ColliderTrigger { collider = sensor }, null);
+            leaving = Ambience("leaving", 20f, new ColliderTrigger { collider = sensor, mode = ColliderTrigger.Mode.Exit }, null);
         });
         Assert.That(Plays(() => groans.audioGroup.isPlaying, 5f), Is.InRange(1, 3));
         Assert.IsFalse(creak.audioGroup.isPlaying);
 
-        // The player steps on the sensor and kills the only zombie.
-        Walk(player, new Vector3(1f, 0f, 1f), new Vector3(1f, 0f, 2f));
+        // The player steps on the sensor and off it and kills the only zombie: the sound set to
+        // play on leaving waits for the step off.
+        DemoLevel.WalkPath(new Vector3(1f, 0f, 1f), new Vector3(1f, 0f, 2f));
+        Assert.IsTrue(Host.RunUntil(() => creak.audioGroup.isPlaying, 10f));
+        Assert.IsFalse(leaving.audioGroup.isPlaying);
+        Assert.IsTrue(Host.RunUntil(() => player.isMyTurn, 10f));
         Assert.IsTrue(Object.FindObjectOfType<Zombie>().isDead);
-        Assert.IsTrue(creak.audioGroup.isPlaying);
+        Assert.IsTrue(leaving.audioGroup.isPlaying);
         Assert.AreEqual(0, Plays(() => groans.audioGroup.isPlaying, 6f));
     }
 

@@ -35,7 +35,7 @@ namespace AudioSystem.Environment
             var exit = collider.OnTriggerExitAsObservable().Select(_ => Mode.Exit);
 
             enter.Merge(exit)
-                .Subscribe(_ => Quack(mode))
+                .Subscribe(Quack)
                 .AddTo(disposable);
         }
 
