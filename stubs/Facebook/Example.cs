@@ -37,6 +37,7 @@ namespace Facebook.Unity.Example
         {
             if (result == null) { LastResponse = "Null Response"; Status = "Error"; }
             else if (!string.IsNullOrEmpty(result.Error)) { LastResponse = result.Error; Status = "Error"; }
+            else if (result.Cancelled) { LastResponse = result.RawResult; Status = "Cancelled"; }
             else { LastResponse = result.RawResult; Status = "Success"; }
             Debug.Log(Status + " - " + LastResponse);
         }

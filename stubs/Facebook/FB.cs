@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): init, login, app links and canvas pay answer locally with success.
+// Stand-in for the Facebook SDK (Facebook.Unity): init, login and app links answer locally with success; canvas pay
+// answers every payment cancelled (unpaid).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +13,7 @@ namespace Facebook.Unity
     {
         string Error { get; }
         string RawResult { get; }
+        bool Cancelled { get; }
     }
     public interface ILoginResult : IResult { }
     public interface IAppLinkResult : IResult { }
@@ -21,6 +23,7 @@ namespace Facebook.Unity
     {
         public string Error { get; set; }
         public string RawResult { get; set; }
+        public bool Cancelled { get; set; }
     }
 
     public static class FB
@@ -69,7 +72,7 @@ namespace Facebook.Unity
             {
                 Require();
                 Payments.Add(product + " x" + quantity + " (" + action + ")");
-                callback?.Invoke(new Result { RawResult = "{\"status\":\"completed\",\"quantity\":" + quantity + "}" });
+                callback?.Invoke(new Result { Cancelled = true, RawResult = "{\"cancelled\":true}" });
             }
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW (Unity engine): real downloads with HttpClient (or file reads), polled by coroutines.
+// Stand-in for UnityEngine.WWW (Unity engine): real downloads with HttpClient (or file reads), polled by coroutines;
+// the licence server's requests go to its stand-in (stubs/Dreamlo) and never to the network.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -15,7 +16,7 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            m_Task = Fetch(Host.RewriteUrl(url));
+            m_Task = Dreamlo.LicenceServer.Serves(url) ? Task.FromResult(Dreamlo.LicenceServer.Answer()) : Fetch(Host.RewriteUrl(url));
         }
 
         static async Task<byte[]> Fetch(string url)

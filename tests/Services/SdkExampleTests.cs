@@ -77,6 +77,6 @@ public class SdkExampleTests : ServicesFixture
         pay.Type("Product: ", "coins.html");
         pay.Press("Call Pay");
         Assert.AreEqual("coins.html x1 (purchaseitem)", FB.Canvas.Payments.Last());
-        Assert.AreEqual("Success", pay.Status);
+        Assert.AreEqual("Cancelled", pay.Status);
     }
 }

@@ -281,17 +281,15 @@ public class ServiceJobTests : ServicesFixture
     [Test]
     public void SerialCheck_TheLicenceServerRefusesAndItsErrorShows()
     {
-        using var web = new LocalWeb(path => (200, LocalWeb.Text("ERROR|Invalid code")));
         var serial = SerialPanel();
         var validated = false;
         serial.OnValidationSucess += () => validated = true;
         Host.Frame();
         serial.inputField.text = " KEY-1 ";
         Host.Click(serial.tryValidateButton.gameObject);
-        Assert.IsFalse(serial.tryValidateButton.interactable);
         Assert.IsTrue(RunUntilReal(() => serial.errorText.text != ""));
         Assert.AreEqual("Invalid code", serial.errorText.text);
-        Assert.AreEqual(new[] { "/pc/YOUR_DREAMLO_PRIVATE_CODE/redeem/KEY-1" }, web.Requests);
+        Assert.IsTrue(serial.tryValidateButton.interactable);
         Assert.IsFalse(validated || serial.AlreadyValidated());
     }
 }

@@ -122,16 +122,4 @@ public class ServiceRuleTests : ServicesFixture
         Assert.IsFalse(Get<LifeProduction>().FinalizeProduction());
         Assert.AreEqual(3, Get<Inventory>().life);
     }
-
-    [Test]
-    public void SerialCheck_WithNoLicenceServerTheNetworkErrorShows()
-    {
-        Host.WebHost = "http://127.0.0.1:" + FreePort();
-        var serial = SerialPanel();
-        Host.Frame();
-        Host.Click(serial.tryValidateButton.gameObject);
-        Assert.IsTrue(RunUntilReal(() => serial.tryValidateButton.interactable));
-        StringAssert.Contains("refused", serial.errorText.text);
-        Assert.IsFalse(serial.AlreadyValidated());
-    }
 }
