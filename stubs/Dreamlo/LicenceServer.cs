@@ -10,9 +10,7 @@ namespace Dreamlo
     {
         const string HostName = "dreamlo.com";
 
-        public static bool Serves(string url) =>
-            Uri.TryCreate(url, UriKind.Absolute, out var uri) &&
-            (uri.Host == HostName || uri.Host.EndsWith("." + HostName, StringComparison.Ordinal));
+        public static bool Serves(string url) => Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Host == HostName;
 
         public static byte[] Answer() => Encoding.UTF8.GetBytes("ERROR|Invalid code");
     }
