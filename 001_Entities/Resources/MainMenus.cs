@@ -256,6 +256,7 @@ public static class MainMenus
     {
         var menu = UiPrefab.Canvas<LanguagesMenu>("LanguagesMenu");
         menu.currentLanguageColor = new Color(1f, 0.8f, 0f);
+        menu.defaultColor = Color.white;
         menu.languagesContainer = UiPrefab.Child(menu, "Languages").transform;
         menu.languageButtonPrefab = UiPrefab.TmpButton(null, "Language button");
         menu.okButton = Button(menu, "Ok", "Misc/ok");

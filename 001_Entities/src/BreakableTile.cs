@@ -74,8 +74,8 @@ public class
 
     protected override void Update() {
         base.Update();
-        // Only an increase plays the break sound. A lower value, as after an undo, changes nothing
-        // here.
+        // Only an increase that OnEntityMove did not make, as from SetBreakStep, animates and plays
+        // the break sound here. A lower value, as after an undo, changes nothing here.
         if (m_breakSteps > prevBreakStep) {
             UpdateSimpleBreakSprites();
             PlayBreakSound();
@@ -99,6 +99,9 @@ public class
             entityOverMe = entity;
             if (breakSteps < maxBreakSteps) {
                 m_breakSteps++;
+                // The step's sound plays here, and Update, seeing no rise, does not animate it again.
+                PlayBreakSound();
+                prevBreakStep = m_breakSteps;
                 if (isFullyBreaked) {
                     // The final crack is animated one second late. m_breakSteps is already at max,
                     // so the entity falls below at once. AddTo ends the timer with this component.
@@ -170,7 +173,7 @@ public class
 
         // Each undo needs an earlier SaveTurnData. The first snapshot stays, as an entity's does.
         Hashtable savedTurnData = previousTurnDatas.Count == 1 ? previousTurnDatas.Peek() : previousTurnDatas.Pop();
-        m_breakSteps = (int) savedTurnData["prevBreakStep"];
+        m_breakSteps = prevBreakStep = (int) savedTurnData["prevBreakStep"];
         UpdateSimpleBreakSprites();
 
         SaveTurnUtility.RestoreAnimationState(savedTurnData, anim);

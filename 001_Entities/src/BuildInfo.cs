@@ -10,7 +10,7 @@ public class BuildInfo : ScriptableObject
 		get
 		{
 			DateTime result;
-			if (DateTime.TryParse(this.buildDateString, out result))
+			if (DateTime.TryParse(this.buildDateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
 			{
 				return result;
 			}

@@ -106,7 +106,7 @@ public class ChapterDisplay : MonoBehaviour
 
         // "00" pads to two digits, so eight stages show "/08".
         totalCluesText.text = $"/{chapter.stages.Length.ToString("00")}";
-        cluesFoundText.text = chapter.stages.Count(stage => stage.GetScoreData(inventory).clueFound).ToString("00");
+        cluesFoundText.text = chapter.stages.Count(stage => stage != null && stage.GetScoreData(inventory).clueFound).ToString("00");
         // The purchase overlay shows only for a paid chapter whose ID is not yet saved as
         // purchased.
         purchaseChapterGameObject.SetActive(chapter.isPaidChapter && !saveData.purchacedChapter.Contains(chapter.uniqueID));
@@ -149,7 +149,7 @@ public class ChapterDisplay : MonoBehaviour
         titleText.text = chapter.title;
         preTitleText.text = chapter.indexName;
 
-        bool showAllHardcoreStages = chapter.stages.All(stage => stage.GetScoreData(inventory).clueFound);
+        bool showAllHardcoreStages = chapter.stages.All(stage => stage == null || stage.GetScoreData(inventory).clueFound);
         HardcoreStage lastCompletedHardcoreStage = chapter.hardcoreStages.LastOrDefault(stage => stage.IsCompleted(inventory));
 
         // Each mode always gets exactly eight tiles, so chapter.stages must have at least eight
@@ -181,10 +181,10 @@ public class ChapterDisplay : MonoBehaviour
             // A null stage is never playable. Before any stage is finalized, every non-null stage
             // is playable; after that, only stages at or below the last finalized buildIndex.
             bool canBePlayed = stage != null && (lastFinalizedStage == null || stage.buildIndex <= lastFinalizedStage.buildIndex);
-            // Hardcore tiles unlock only once every story stage has its clue. The first tile is
-            // always open. Later tiles open up to one past the last completed hardcore stage: last
-            // completed buildIndex 5 opens tiles with buildIndex up to 6.
-            bool canBePlayedHardcore = showAllHardcoreStages && (i == 0 || (lastCompletedHardcoreStage != null && hardcoreStage.buildIndex <= lastCompletedHardcoreStage.buildIndex + 1));
+            // Hardcore tiles unlock only once every story stage (an empty slot aside) has its clue.
+            // The first tile is always open. Later tiles open up to one past the last completed
+            // hardcore stage: last completed buildIndex 5 opens tiles with buildIndex up to 6.
+            bool canBePlayedHardcore = showAllHardcoreStages && (i == 0 || (lastCompletedHardcoreStage != null && hardcoreStage != null && hardcoreStage.buildIndex <= lastCompletedHardcoreStage.buildIndex + 1));
 
             // With no saved score, a real stage starts at zero with its full time limit. A slot
             // with no hardcore stage gets the placeholder score (-1, 99, 23:59:59).
@@ -260,7 +260,7 @@ public class ChapterDisplay : MonoBehaviour
     {
         // The clue menu opens only once at least one clue is found. Opening it clears this
         // chapter's notification.
-        if (chapter.stages.Any(stage => stage.GetScoreData(inventory).clueFound))
+        if (chapter.stages.Any(stage => stage != null && stage.GetScoreData(inventory).clueFound))
         {
             Menus.MainMenu.Clues.ChapterCluesFoundMenu.Show(chapter, inventory);
 

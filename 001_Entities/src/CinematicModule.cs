@@ -125,7 +125,7 @@ public class CinematicModule : CameraModule
                                    // circle.
                                    float angle = 0.31415927f * i;
                                    return new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle));
-                               }).OrderBy(vector3 => Vector3.Distance(vector3, transform.position)).ToArray();
+                               }).OrderBy(vector3 => Vector3.Distance(lookAtPoint + vector3 * 4, transform.position)).ToArray();
 
 
         for (int i = 0; i < 20; i++)

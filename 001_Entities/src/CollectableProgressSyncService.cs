@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using SdkIntegration.CloudSave;
 using UnityEngine;
@@ -46,13 +47,13 @@ public class CollectableProgressSyncService : IInitializable
         var lastSaveTimeIsoString = cloudSave.GetString(LAST_SAVE_TIME);
         // An unparsable or missing timestamp becomes DateTime.MinValue, so it never counts as
         // newer.
-        return DateTime.TryParse(lastSaveTimeIsoString, out var dateTime) ? dateTime : default(DateTime);
+        return DateTime.TryParse(lastSaveTimeIsoString, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime) ? dateTime : default(DateTime);
     }
     
     public DateTime GetLocalSaveTime()
     {
         var lastSaveTimeIsoString = PlayerPrefs.GetString(LAST_SAVE_TIME);
-        return DateTime.TryParse(lastSaveTimeIsoString, out var dateTime) ? dateTime : default(DateTime);
+        return DateTime.TryParse(lastSaveTimeIsoString, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime) ? dateTime : default(DateTime);
     }
 
     public bool IsServerDataFresh()
@@ -92,7 +93,7 @@ public class CollectableProgressSyncService : IInitializable
     {
         // Uses the same string for cloud and local, so right after a push the server is not
         // treated as fresher.
-        var mostRecentSaveTime = DateTime.Now.ToString();
+        var mostRecentSaveTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
         cloudSave.SetList(SAVE_SLOT,  listData);
         cloudSave.SetString(LAST_SAVE_TIME, mostRecentSaveTime);
         PlayerPrefs.SetString(LAST_SAVE_TIME, mostRecentSaveTime);

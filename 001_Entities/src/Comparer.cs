@@ -15,7 +15,8 @@ public static class Comparer
 
         int IEqualityComparer<Vector3>.GetHashCode(Vector3 obj)
         {
-            return obj.GetHashCode();
+            // Vectors equal within the tolerance must share a hash, so every vector gets the same.
+            return 0;
         }
     }
     

@@ -46,11 +46,11 @@ public class CutscenePrision8 : MonoBehaviour
 
 	void Start()
 	{
-		// The roof stays hidden in the editor only while dontHideRoofInEditor is false; builds
+		// The roof stays shown in the editor only while dontHideRoofInEditor is true; builds
 		// always start with it shown.
 		if (Application.isEditor)
 		{
-			roofGameObject.SetActive(!dontHideRoofInEditor);
+			roofGameObject.SetActive(dontHideRoofInEditor);
 		}
 		else
 		{
@@ -87,9 +87,8 @@ public class CutscenePrision8 : MonoBehaviour
 			source.volume = 0.35f;
 			source.Play();
 			source.hideFlags = HideFlags.HideInHierarchy;
-			// Lifetime is clip length times pitch; a 2 s clip at pitch 0.5 gives 1 s, which can
-			// cut a slowed clip short.
-			Destroy(source.gameObject, openDoorClip.clip.length * source.pitch);
+			// Lifetime is clip length divided by pitch; a 2 s clip at pitch 0.5 plays for 4 s.
+			Destroy(source.gameObject, openDoorClip.clip.length / source.pitch);
             
 			yield return new WaitForSeconds(Random.Range(0f, 0.05f));
 		}

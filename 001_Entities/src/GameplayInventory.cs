@@ -84,7 +84,8 @@ public class GameplayInventory : IInventory, IDisposable
 
     public void Save()
     {
-        inventory.gotPistol = gotPistol;
+        // A pistol only in the temporary inventory stays there until the stage merges it.
+        inventory.gotPistol = inventory.gotPistol || internalGotPistol;
         // Writes the total through the raw field. This skips the money setter, so no money event
         // or auto-save happens here.
         inventory.m_money = money;
@@ -125,14 +126,17 @@ public class GameplayInventory : IInventory, IDisposable
 
     public void SpendBullet(int amount)
     {
-        // Temporary bullets are used before persistent ones.
-        if (temporaryInventory.bullets > 0)
+        // Temporary bullets are used before persistent ones, one bullet at a time.
+        for (var i = 0; i < amount; i++)
         {
-            temporaryInventory.bullets--;
-        }
-        else
-        {
-            inventory.bullets--;
+            if (temporaryInventory.bullets > 0)
+            {
+                temporaryInventory.bullets--;
+            }
+            else
+            {
+                inventory.bullets--;
+            }
         }
     }
 

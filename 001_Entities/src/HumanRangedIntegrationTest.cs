@@ -66,8 +66,9 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
         // step.
         Quaternion nextRotation = humanRanged.transform.rotation * Quaternion.AngleAxis(90, Vector3.up);
         yield return humanRanged.ProcessTurn().ToYieldInstruction();
-        // After a turn, skipTurn.prevTurnData must hold the rotation that the turn produced.
-        Assert.AreEqual(nextRotation.eulerAngles, humanRanged.skipTurn.prevTurnData.eulerAngles);
+        // After a turn, skipTurn.prevTurnData must hold the rotation that the turn produced, to
+        // within rounding (its facing is compared, so 0 and 360 degrees are the same).
+        Assert.That(Quaternion.Euler(humanRanged.skipTurn.prevTurnData.eulerAngles) * Vector3.forward, Is.EqualTo(nextRotation * Vector3.forward).Using(Comparer.vector3));
     }
 
     [UnityTest]
@@ -89,7 +90,7 @@ public class HumanRangedIntegrationTest : ZenjectIntegrationTestFixture
             if(++brainLoopIndex >= loops.Length)
                 brainLoopIndex = 0;
             yield return humanRanged.ProcessTurn().ToYieldInstruction();
-            Assert.AreEqual(targetNextRotation.eulerAngles, humanRanged.skipTurn.prevTurnData.eulerAngles);
+            Assert.That(Quaternion.Euler(humanRanged.skipTurn.prevTurnData.eulerAngles) * Vector3.forward, Is.EqualTo(targetNextRotation * Vector3.forward).Using(Comparer.vector3));
         }
     }
 }

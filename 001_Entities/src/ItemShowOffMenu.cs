@@ -58,9 +58,10 @@ public class ItemShowOffMenu : Menu<ItemShowOffMenu>
                     .Join(itemGO.transform.DOScale(0, .6f))
                     .OnComplete(() =>
                     {
-                        Destroy(itemGO);
-                        // The menu closes only after the item is destroyed; ShowAsObservable
-                        // completes on that close.
+                        if (showSetup.destroyItemOnEnd)
+                            Destroy(itemGO);
+                        // The menu closes only after the flight ends (the item destroyed unless
+                        // DestroyOnEnd(false) kept it); ShowAsObservable completes on that close.
                         Close();
                     });
             });
@@ -131,6 +132,7 @@ public class ShowSetup
     public ShowSetup()
     {
         targetCamera = Camera.main;
+        destroyItemOnEnd = true;
     }
 
     public static ShowSetup Create()

@@ -24,7 +24,7 @@ public class JohnMovementBehaviour : StateMachineBehaviour
         transform = animator.transform;
         lastPos = transform.position;
         player = transform.GetComponent<Player>();
-        if (path.Length > 0)
+        if (path.Length > 1)
         {
             LookToIndex(1);
         }

@@ -63,7 +63,7 @@ public class LanguagesMenu : SimpleMenu<LanguagesMenu>
 
             // Matching is by the displayed text, so the button label must stay exactly the
             // language name.
-            text.color = text.text == currentLanguage.name ? currentLanguageColor : Color.white;
+            text.color = text.text == currentLanguage.name ? currentLanguageColor : defaultColor;
         }
     }
 

@@ -65,6 +65,7 @@ public class ObbLoader : MonoBehaviour
         
         // Scene 1 loads only after the WWW request finishes.
         yield return www;
+        www.Dispose();
         SceneManager.LoadScene(1);
     }
 

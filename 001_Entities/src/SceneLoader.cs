@@ -90,8 +90,8 @@ public class SceneLoader : MonoBehaviour
         }
         
         // Caps the random pick at the furthest level reached, so only tutorials already met can
-        // show; e.g. furthest 5 allows keys 1 to 5.
-        var maxIndexToLoad = Mathf.Min(levelIndex2, tutorialsToLoad.Max(pair => pair.Key));
+        // show; e.g. furthest 5 allows keys 1 to 5. The first tutorial is always allowed.
+        var maxIndexToLoad = Mathf.Max(1, Mathf.Min(levelIndex2, tutorialsToLoad.Max(pair => pair.Key)));
         return tutorialsToLoad.Where(pair => pair.Key <= maxIndexToLoad).Random().Value;
     }
     

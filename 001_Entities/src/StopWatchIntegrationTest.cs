@@ -50,8 +50,8 @@ public class StopWatchIntegrationTest : ZenjectIntegrationTestFixture
 
 		stopWatch.Clear();
 
-		// Seconds is the seconds component of the TimeSpan, not the total.
-		Assert.AreEqual(0, stopWatch.time.Seconds);
+		// TotalSeconds is the whole time left, so a whole minute is not taken for zero.
+		Assert.AreEqual(0, stopWatch.time.TotalSeconds);
 	}
 
 

@@ -376,8 +376,9 @@ public class Tile : MonoBehaviour {
         var result = new System.Collections.Generic.List<Tile>();
         int steps = 0;
         // Steps start at 1, so this tile is left out. The walk stops at the first gap, so tiles
-        // beyond a hole are not returned. The step length is the length of direction.
-        while (TryGetTileAtPoint(transform.position + direction * ++steps, out var tile)) {
+        // beyond a hole are not returned. The step length is the length of direction; a zero
+        // direction returns no tiles.
+        while (direction != Vector3.zero && TryGetTileAtPoint(transform.position + direction * ++steps, out var tile)) {
             result.Add(tile);
         }
 

@@ -36,7 +36,7 @@ public class ToggleInteriorV2 : MonoBehaviour
     {
         // Any entity entering or leaving triggers this, but only the player's presence decides the
         // value.
-        Set(detectors.Any(detector => detector.Contains(player)) ? 1 : 0);
+        Set(detectors.Any(detector => detector != null && detector.Contains(player)) ? 1 : 0);
     }
 
     /// <summary>

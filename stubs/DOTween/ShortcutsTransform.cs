@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening) Transform shortcuts: DOMove, DOMoveX, DOLocalMove, DORotate, DOLookAt, DOScale, DOPunchScale.
+// Stand-in for DOTween (DG.Tweening) Transform shortcuts: DOMove, DOMoveX, DOLocalMove, DORotate, DOLookAt, DOScale, DOPunchScale, DOKill.
 using System;
 using UnityEngine;
 
@@ -8,6 +8,9 @@ namespace DG.Tweening
     {
         static Vector3 Lerp(Vector3 a, Vector3 b, float f) => a + (b - a) * f;
         static float Lerp(float a, float b, float f) => a + (b - a) * f;
+
+        // Kills the running tweens of this target, where they stand.
+        public static void DOKill(this Component target) => TweenManager.KillTarget(target);
 
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration)
             => Tweener.Of(t, duration, () => t.position, v => t.position = v, endValue, Lerp);

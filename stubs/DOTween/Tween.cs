@@ -179,5 +179,7 @@ namespace DG.Tweening
         }
 
         internal static void Kill(Tween t) { t.active = false; tweens.Remove(t); }
+
+        internal static void KillTarget(object target) { foreach (var t in tweens.FindAll(t => t.target == target)) Kill(t); }
     }
 }

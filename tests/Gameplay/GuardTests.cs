@@ -245,6 +245,20 @@ public class GuardTests
         Assert.AreEqual((false, false, "4,3 90"), (guard.inAlert, Player.isDead, At(guard)));
     }
 
+    // Rule of jobs 5 and 6: a zombie that kills a guard beside its path stops there to eat; a
+    // rewind puts it back where it ate, both after the meal and while it eats.
+    [Test]
+    public void Zombie_EatingAGuardBesideItsPath_IsRewoundToWhereItAte()
+    {
+        var guard = Load("...p", "....", "m...", ".z..")[0];
+        var zombie = Object.FindObjectOfType<Zombie>();
+        zombie.brainLoop = ZombieLoop.Create(ZombieAction.Walk(2));
+        foreach (var x in new[] { 2, 3, 2, 3, 2 }) Turn(V(x, 0));
+        Assert.IsTrue(guard.isDead && !zombie.isEating);
+        var rewound = Enumerable.Range(0, 4).Select(_ => { Object.FindObjectOfType<GameManager>().UndoLastTurn(); return At(zombie); });
+        CollectionAssert.AreEqual(new[] { "0,2 270", "0,2 270", "0,2 252", "0,2 252" }, rewound);
+    }
+
     // Rules of jobs 5 and 6 (the third guard kills the player for the rewind).
     [Test]
     public void Stun_HoldsEachGuardThreeTurnsUnderItsIcon_AndAnUndoKeepsTheCount()

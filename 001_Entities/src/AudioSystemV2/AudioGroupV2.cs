@@ -56,7 +56,7 @@ namespace AudioSystemV2
 			List<AudioGroupV2Clip> list = this.clips.ToList<AudioGroupV2Clip>();
 			while (list.Count > 0)
 			{
-				int index = UnityEngine.Random.Range(0, list.Count);
+				int index = this.shuffle ? UnityEngine.Random.Range(0, list.Count) : 0;
 				this.clipQueue.Enqueue(list[index]);
 				list.RemoveAt(index);
 			}

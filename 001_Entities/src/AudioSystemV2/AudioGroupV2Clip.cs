@@ -31,8 +31,8 @@ namespace AudioSystemV2
 		public void Play(AudioSource source)
 		{
 			source.clip = this.clip;
-			source.volume = this.volume;
-			source.pitch = this.pitch;
+			source.volume = this.useRandomVolume ? UnityEngine.Random.Range(this.randomVolumeRange.x, this.randomVolumeRange.y) : this.volume;
+			source.pitch = this.useRandomPitch ? UnityEngine.Random.Range(this.randomPitchRange.x, this.randomPitchRange.y) : this.pitch;
 			source.Play();
 		}
 	}

@@ -106,7 +106,8 @@ namespace Entities
                 yield return null;
             }
           
-
+            // Also landed when the last step skipped the landing distance.
+            anim.SetBool("isFlying", false);
             isFlying = false;            
         }
 

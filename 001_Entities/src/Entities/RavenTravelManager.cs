@@ -107,12 +107,12 @@ namespace Entities
 
 		public Transform GetRandomNode(Vector3 currentPosition)
 		{
-			var closestTransform = FindClosestNode(currentPosition);
 			var transforms = rootPoints.GetChildren();
 			if (transforms.Length == 0)
 			{
 				return null;
 			}
+			var closestTransform = FindClosestNode(currentPosition);
 			// With one waypoint, returns it even when it is the closest, which avoids the endless
 			// loop below.
 			if (transforms.Length == 1)

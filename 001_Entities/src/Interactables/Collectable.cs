@@ -211,9 +211,10 @@ namespace Interactables
                     // becomes 3.
                     if (reduceEarnings) random = Mathf.RoundToInt(random * 0.1f);
                     inventory.AddMoney(random);
-                    // moneyCollectionParticle is used for any Money reward, including converted
-                    // lives and bullets, so it should be assigned whenever one may be given.
-                    moneyCollectionParticle.Play();
+                    // moneyCollectionParticle plays for any Money reward, including converted
+                    // lives and bullets, where one is assigned.
+                    if (moneyCollectionParticle != null)
+                        moneyCollectionParticle.Play();
                     OnCol(RewardType.Money);
                     break;
 
@@ -260,7 +261,8 @@ namespace Interactables
 
             // alreadyInteracted is not restored here, so after an undo the shine only shows if the
             // item was never collected.
-            brilhoGameObject.SetActive(!alreadyInteracted);
+            if (brilhoGameObject != null)
+                brilhoGameObject.SetActive(!alreadyInteracted);
         }
     }
 }

@@ -86,8 +86,8 @@ namespace Interactables
             base.OnRewindTurn(hashtable);
 
             isOpen = (bool) hashtable["isOpen"];
-            // Restores the rotation directly. A DORotate tween still in progress is not killed
-            // here.
+            // A DORotate tween still in progress is killed, then the rotation is restored directly.
+            doorTransform.DOKill();
             doorTransform.rotation = (Quaternion) hashtable["rot"];
         }
     }

@@ -203,15 +203,22 @@ namespace Interactables
                 return;
 
             var data = savedTurnDatas.Count == 1 ? savedTurnDatas.Peek() : savedTurnDatas.Pop();
-            doorTransform.eulerAngles = (Vector3)data["doorTransform.eulerAngles"];
-            doorTransform.position = (Vector3)data["doorTransform.position"];
+            // The animation mode has no door transform, so there is none to put back.
+            if (doorTransform != null)
+            {
+                doorTransform.eulerAngles = (Vector3)data["doorTransform.eulerAngles"];
+                doorTransform.position = (Vector3)data["doorTransform.position"];
+            }
             alreadyInteracted = (bool)data["alreadyInteracted"];
         }
         public void SaveTurnData()
         {
             var dictionary = new System.Collections.Hashtable();
-            dictionary["doorTransform.eulerAngles"] = doorTransform.eulerAngles;
-            dictionary["doorTransform.position"] = doorTransform.position;
+            if (doorTransform != null)
+            {
+                dictionary["doorTransform.eulerAngles"] = doorTransform.eulerAngles;
+                dictionary["doorTransform.position"] = doorTransform.position;
+            }
             dictionary["alreadyInteracted"] = alreadyInteracted;
             savedTurnDatas.Push(dictionary);
         }

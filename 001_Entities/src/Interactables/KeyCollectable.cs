@@ -108,13 +108,14 @@ namespace Interactables
             var data = saveDatas.Count == 1 ? saveDatas.Peek() : saveDatas.Pop();
             
             alreadyInteracted = (bool)data["alreadyInteracted"];
-            brilhoGameObject.SetActive((bool) data["brilhoGameObject.activeSelf"]);
+            if (brilhoGameObject != null)
+                brilhoGameObject.SetActive((bool) data["brilhoGameObject.activeSelf"]);
         }
         public void SaveTurnData()
         {
             var dictionary = new System.Collections.Hashtable();
             dictionary["alreadyInteracted"] = alreadyInteracted;
-            dictionary["brilhoGameObject.activeSelf"] = brilhoGameObject.activeSelf;
+            dictionary["brilhoGameObject.activeSelf"] = brilhoGameObject != null && brilhoGameObject.activeSelf;
             saveDatas.Push(dictionary);
         }
     }

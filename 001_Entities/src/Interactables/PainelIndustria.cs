@@ -193,6 +193,11 @@ namespace Interactables
 				hashtable["killCollider"] = killCollider.enabled;
 			}
 
+			if (brilhoGO)
+			{
+				hashtable["brilhoGO"] = brilhoGO.activeSelf;
+			}
+
 			if (particles.Length > 0)
 			{
 				// Only the first particle system's emission is saved; on rewind that value is
@@ -209,6 +214,11 @@ namespace Interactables
 				// This assumes that every saved hashtable has the key, which holds only while
 				// killCollider was set when the data was stored.
 				killCollider.enabled = (bool)hashtable["killCollider"];
+			}
+
+			if (brilhoGO != null)
+			{
+				brilhoGO.SetActive((bool)hashtable["brilhoGO"]);
 			}
 
 			if (particles.Length > 0)

@@ -11,8 +11,8 @@ namespace NotificationManager
     private string dailyRewardNotificatonID;
     private string collecID;
     /// <summary>
-    /// Loads the ids saved last session and cancels both pending reminders, since the player is now
-    /// back in the game.
+    /// Loads the ids saved last session and cancels the pending collect reminder, since the player
+    /// is now back in the game; the 'reward ready' one is cancelled only once the reward is ready.
     /// </summary>
     public DailyRewardNotification(INotificationService notificationService, DailyRewardSystem dailyReward)
     {
@@ -25,7 +25,7 @@ namespace NotificationManager
 
       if (!string.IsNullOrEmpty(collecID))
         notificationService.Cancel(collecID);
-      if (!string.IsNullOrEmpty(dailyRewardNotificatonID))
+      if (!string.IsNullOrEmpty(dailyRewardNotificatonID) && dailyReward.HaveReward())
         notificationService.Cancel(dailyRewardNotificatonID);
 
       // Persists the loaded ids unchanged; they are only replaced once a new reminder is

@@ -17,6 +17,7 @@ namespace Services
         {
             this.cloudSave = cloudSave;
             this.analytics = analytics;
+            cloudSave.KeyValueStoreDidChangeExternallyEvent += CloudSave_KeyValueStoreDidChangeExternallyEvent;
 
             if (cloudSave.IsInitialised())
             {
@@ -25,7 +26,6 @@ namespace Services
             else
             {
                 cloudSave.KeyValueStoreDidInitialiseEvent += CloudSave_KeyValueStoreDidInitialiseEvent;
-                cloudSave.KeyValueStoreDidChangeExternallyEvent += CloudSave_KeyValueStoreDidChangeExternallyEvent;
             }
         }
 

@@ -113,7 +113,7 @@ namespace Tutorial
 
         public void RegisterZombie(Zombie zombie)
         {
-            enemies.Add(zombie);
+            if (!enemies.Contains(zombie)) enemies.Add(zombie);
             // Save on register so the zombie has a state to rewind to.
             zombie.SaveTurnData();
         }
@@ -130,7 +130,8 @@ namespace Tutorial
                 }
             }
             
-            enemies.AddRange(zombie);
+            // A zombie already registered is not added again, so its turn runs once.
+            enemies.AddRange(zombie.Except(enemies));
         }
         
         public void UnRegisterEnemy(IEnemy enemy) {

@@ -28,7 +28,7 @@ namespace Entities.Human
         private void Awake()
         {
             // Every icon starts hidden, so the first observed state is false and the root stays
-            // off.
+            // off. The root itself is not counted, so it goes off with the last child icon.
             var gos = new[] {rootGO, interactionGO, stunGO, atentionGO, questionGO, killGO, padlockGO};
 
             foreach (var g in gos)
@@ -39,7 +39,7 @@ namespace Entities.Human
             // The root icon and its animation stay on exactly while at least one child icon is
             // active; activeSelf is polled each frame, and DistinctUntilChanged runs Play or Stop
             // only when that state flips.
-            this.ObserveEveryValueChanged(_ => { return gos.Any(g => g.activeSelf); }).DistinctUntilChanged().Subscribe(state =>
+            this.ObserveEveryValueChanged(_ => { return gos.Any(g => g != rootGO && g.activeSelf); }).DistinctUntilChanged().Subscribe(state =>
             {
                 if (state) anim.Play();
                 else anim.Stop();

@@ -760,9 +760,10 @@ namespace Entities.Human
         
         public IObservable<Unit> OnAttackPlayerAsObservable()
         {
-            return Observable.FromEvent(
-                e => OnDetectPlayer += e,
-                e => OnDetectPlayer -= e);
+            return Observable.FromEvent<AttackPlayerDelegate, Unit>(
+                e => (player, direction) => e(Unit.Default),
+                e => OnAttackPlayer += e,
+                e => OnAttackPlayer -= e);
         }
             
         public delegate void AttackPlayerDelegate(Player player, Direction direction);

@@ -377,6 +377,7 @@ namespace Entities.Human {
 
         public override void DieByKnife() {
             base.DieByKnife();
+            OnDie?.Invoke(DeathType.Knife);
             Observable
                 .Timer(TimeSpan.FromSeconds(0.75f))
                 .Subscribe(_ => {

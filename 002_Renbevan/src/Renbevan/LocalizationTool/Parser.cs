@@ -57,9 +57,8 @@ public static class Parser
         {
             currentLine++;
 
-            // This check runs before Trim. A whitespace-only line is not skipped and yields a
-            // Phase with an empty key.
-            if (string.IsNullOrEmpty(line)) // empty line
+            // A line of only spaces or tabs is skipped as a blank one.
+            if (string.IsNullOrWhiteSpace(line)) // empty line
                 continue;
 
             line = line.Trim();

@@ -223,7 +223,7 @@ namespace UniRx.Examples
             }
 
             // wait for event
-            yield return this.ObserveEveryValueChanged(x => x.transform).FirstOrDefault(x => x.position.y >= 100).ToYieldInstruction();
+            yield return this.ObserveEveryValueChanged(x => x.transform.position.y).FirstOrDefault(y => y >= 100).ToYieldInstruction();
         }
     }
 }

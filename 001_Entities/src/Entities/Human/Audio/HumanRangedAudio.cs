@@ -109,13 +109,14 @@ namespace Entities.Human.Audio
 		            clip = dieSuffocatedClip;
 		            break;
 
+		        case DeathType.Knife:
 		        case DeathType.Shot:
 		            clip = dieShotClip;
 		            break;
 
 		        default:
-		            // Only suffocation and shot have clips; any other cause is logged and plays
-		            // nothing.
+		            // Only suffocation and shot (which a knife death shares) have clips; any other
+		            // cause is logged and plays nothing.
 		            Debug.LogException(new System.ArgumentOutOfRangeException(nameof(deathType), deathType, $"Humano Ranged não tem som de morte para \"{typeof(DeathType)}.{deathType}\""));
 		            break;
 		    }

@@ -197,6 +197,7 @@ namespace Entities.Human.SkipTurn {
                     directionFromMe = Direction.Left;
                     break;
                 case 180:
+                case -180:
                     directionFromMe = Direction.Backward;
                     break;
                 case -90:

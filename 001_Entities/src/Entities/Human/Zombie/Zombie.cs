@@ -283,6 +283,9 @@ using Object = UnityEngine.Object;
             // CancelMove stops all coroutines on this component, so a running move or brain
             // routine stops here and does not walk on after the attack.
             if (isMoving) CancelMove();
+            // A move cut short leaves the planned pos ahead; the zombie eats from the tile it is on.
+            var currentTile = GetTile();
+            if (currentTile != null) pos = currentTile.position;
             var enemyDirection = (enemy.position - position).normalized;
             var nextTile = Tile.GetTileAtPoint(position + enemyDirection);
             if (nextTile != null)
@@ -613,15 +616,16 @@ using Object = UnityEngine.Object;
             var tile = GetTile();
             if (tile)
             {
-                // The position tweens over 0.25 s, while the rotation below snaps at once.
-                transform.DOMove(tile.position, .25f);
+                // The position tweens over 0.25 s, while the rotation below snaps at once. The
+                // planned pos and rot follow, so a later save starts from here.
+                transform.DOMove(pos = tile.position, .25f);
             }
 
             // The same quarter-turn rounding: 184 degrees gives round(2.04) = 2, which is 180
             // degrees.
             var yValue = Mathf.RoundToInt(transform.eulerAngles.y / 90f);
             var value = yValue * (float)90;
-            transform.eulerAngles = transform.eulerAngles.WithY(value);
+            transform.eulerAngles = rot = transform.eulerAngles.WithY(value);
         }
 
         public override void Die(GameObject origin)

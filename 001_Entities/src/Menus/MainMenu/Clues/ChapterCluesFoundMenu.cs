@@ -44,10 +44,12 @@ namespace Menus.MainMenu.Clues
 
             // Old children are cleared so a reopened menu does not show old clues.
             cluesContainer.RemoveChildren();
+            clueDisplayList.Clear();
 
             for (int i = 0; i < chapter.stages.Length; i++)
             {
                 Stage stage = chapter.stages[i];
+                if (stage == null) continue;
                 var scoreData = stage.GetScoreData(inventory);
 
                 // Only stages whose clue was found get a display, so list positions are not the
