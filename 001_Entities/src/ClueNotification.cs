@@ -100,7 +100,7 @@ public class ClueNotification
     {
         // Throws if no chapter has this index. Counts stages whose score data marks the clue as
         // found.
-        return stages.chapters.First(chapter => chapter.index == chapterIndex).stages.Count(stage => stage.GetScoreData(inventory).clueFound);
+        return stages.chapters.First(chapter => chapter.index == chapterIndex).stages.Count(stage => stage != null && stage.GetScoreData(inventory).clueFound);
     }
     
     private void Save()

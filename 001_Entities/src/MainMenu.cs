@@ -110,7 +110,9 @@ public class MainMenu : Menu<MainMenu>
         {
             for (int stageIndex = 0; stageIndex < allStages.chapters[chapterIndex].stages.Length; stageIndex++)
             {
-                if (!allStages.chapters[chapterIndex].stages[stageIndex].IsCompleted(inventory))
+                // An empty stage slot is passed over.
+                var stage = allStages.chapters[chapterIndex].stages[stageIndex];
+                if (stage != null && !stage.IsCompleted(inventory))
                 {
                     // Stored so the label can be rebuilt when the language changes.
                     currentStage = stageIndex + 1;

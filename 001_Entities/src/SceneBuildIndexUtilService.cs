@@ -29,7 +29,7 @@ public class SceneBuildIndexUtilService
         {
             for (var s = 0; s < allStages.chapters[c].stages.Length; s++)
             {
-                if (allStages[c].stages[s].buildIndex == sceneIndex)
+                if (allStages[c].stages[s] != null && allStages[c].stages[s].buildIndex == sceneIndex)
                 {
                     // Returns the chapter's own index field, not the loop position c.
                     return allStages[c].index;
@@ -58,7 +58,7 @@ public class SceneBuildIndexUtilService
         {
             for (var s = 0; s < allStages[c].stages.Length; s++)
             {
-                if (allStages[c].stages[s].buildIndex == sceneIndex)
+                if (allStages[c].stages[s] != null && allStages[c].stages[s].buildIndex == sceneIndex)
                 {
                     // Returns the position within the chapter, so normal and hardcore stages at
                     // the same slot share one level index.

@@ -71,6 +71,11 @@ public class AudioCameraRuleTests
             return group.audioSource.clip;
         }).ToArray();
         Assert.AreEqual((4, 4), (played.Take(4).Distinct().Count(), played.Skip(4).Distinct().Count()));
+
+        // A clip with random volume and pitch plays within their ranges, not at its fixed values.
+        var random = new AudioGroupV2Clip { clip = AudioClip.Create("random", 1f), useRandomVolume = true, randomVolumeRange = new Vector2(0.2f, 0.3f), useRandomPitch = true, randomPitchRange = new Vector2(0.5f, 0.6f) };
+        random.Play(group.audioSource);
+        Assert.That(new[] { group.audioSource.volume, group.audioSource.pitch - 0.3f }, Is.All.InRange(0.2f, 0.3f));
     }
 
     [Test]

@@ -56,13 +56,22 @@ public class BootRuleTests : BootFixture
     [Test]
     public void LoadingHints_ForceTheNextNewLevelsTutorial_ElseOnlyOnesAlreadyMet()
     {
+        // Furthest level reached at first: build 2 (no hint key yet), where only the first hint
+        // or the collectables one can show.
+        Dependency.GetInventory().AddScoreData(new StageScoreData(2, true, false, false));
+        SceneLoader.LoadScene("Chapter 1 Level 5");
+        Host.RunFrames(3);
+        var loader = Object.FindObjectOfType<SceneLoader>();
+        CollectionAssert.IsSubsetOf(Enumerable.Range(0, 100).Select(_ => loader.GetTutorialToLoad(0)).Distinct(),
+            new[] { "Tutorial 1 - Kill Zombies from Behind", "Tutorial 10 - Double action with collectables" });
+
         // Furthest level reached: Chapter 1 Level 4 (build 6, hint key 4).
         Dependency.GetInventory().AddScoreData(new StageScoreData(6, true, false, false));
         SceneLoader.LoadScene("Chapter 1 Level 5");
         Host.RunFrames(3);
         Assert.IsNotNull(GameObject.Find("Tutorial 9 - Zombie stop at boxes(Clone)"));
 
-        var loader = Object.FindObjectOfType<SceneLoader>();
+        loader = Object.FindObjectOfType<SceneLoader>();
         var replayHints = Enumerable.Range(0, 100).Select(_ => loader.GetTutorialToLoad(3)).Distinct();
         CollectionAssert.IsSubsetOf(replayHints, SceneLoader.GetAllTutorialsToLoad().Where(pair => pair.Key <= 4 || pair.Key == 6).Select(pair => pair.Value));
     }

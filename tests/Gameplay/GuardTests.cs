@@ -154,7 +154,7 @@ public class GuardTests
     [Test]
     public void Deaths_PlayTheirAnimation_FireOnDieWithTheCause_AndItsSound()
     {
-        var guards = Load("p......", ".m.m.m.", ".m.m...", ".r.r.r.", "......z");
+        var guards = Load("p......", ".m.m.m.", ".m.m...", ".r.r.r.", ".r.....", "......z");
         var zombie = Object.FindObjectOfType<Zombie>();
         var (logs, logged) = (guards.Select(Log).ToArray(), new List<string>());
         Application.LogCallback log = (message, _, type) => logged.Add(type + message);
@@ -162,14 +162,14 @@ public class GuardTests
         new Action<Human_V2>[]
         {
             g => g.DieBySuffocated(), g => g.DieByKnife(), g => g.DieByZombie(zombie), g => g.GetShot(), g => g.DieByFallOnHole(),
-            g => g.DieBySuffocated(), g => g.DieByZombie(zombie), g => { g.GetShot(); g.GetShot(); },
+            g => g.DieBySuffocated(), g => g.DieByZombie(zombie), g => { g.GetShot(); g.GetShot(); }, g => g.DieByKnife(),
         }.Zip(guards).ToList().ForEach(kill => kill.First(kill.Second));
         Host.RunSeconds(1f);
         Application.logMessageReceived -= log;
         CollectionAssert.AreEqual(new[]
         {
             "Suffocated Suffocated True", "Shot Knife True", "By Zombie Zombie True", "Shot Shot True", "Fall In Hole FallInHole True",
-            "Suffocated Suffocated True", "By Zombie Zombie False", "Shot Shot True",
+            "Suffocated Suffocated True", "By Zombie Zombie False", "Shot Shot True", "Shot Knife True",
         }, guards.Select((g, i) => $"{new[] { "Suffocated", "Shot", "By Zombie", "Fall In Hole" }.First(n => In(g, n))} {string.Join(",", logs[i])} {g.GetComponent<AudioSource>().isPlaying}"));
         Assert.AreEqual(1, logged.Count(l => l.StartsWith("Exception") && l.Contains("Ranged")));
     }
@@ -212,6 +212,12 @@ public class GuardTests
             Host.Frame();
             Assert.IsTrue(Icon(set, name) && Icon(set, "Bubble") && set.GetComponent<Animation>().isPlaying, name);
         }
+        // Each icon hidden on its own takes the bubble with the last one.
+        foreach (var name in names) typeof(IGameIcons).GetMethod($"Show{name.Replace(" ", "")}Icon").Invoke(set, new object[] { false });
+        Host.Frame();
+        Assert.IsFalse(Icon(set, "Bubble") || set.GetComponent<Animation>().isPlaying);
+        set.ShowKillIcon(true);
+        Host.Frame();
         set.HideAll();
         Host.Frame();
         Assert.IsFalse(names.Append("Bubble").Any(n => Icon(set, n)) || set.GetComponent<Animation>().isPlaying);
@@ -225,10 +231,12 @@ public class GuardTests
     public void Attack_FromBehindSuffocates_FromTheSideHits_BesideARangedGuardStrikes(string rows, string path, string expected)
     {
         var guard = Load(rows.Split('|'))[0];
-        var deaths = new List<DeathType>();
+        var (deaths, attacks) = (new List<DeathType>(), 0);
         Player.OnDie += deaths.Add;
+        (guard as HumanMelee)?.OnAttackPlayerAsObservable().Subscribe(_ => attacks++);
         Turn(path.Split().Select(p => V(p[0] - '0', p[2] - '0')).ToArray());
         Assert.AreEqual(expected, $"{deaths.Single()} {new[] { "Attack", "Melee Attack", "Shoot" }.First(n => In(guard, n))}");
+        Assert.AreEqual(guard is HumanMelee ? 1 : 0, attacks);
     }
 
     // Rules of jobs 1 to 3 (no idle flourish while alerted).
@@ -237,8 +245,10 @@ public class GuardTests
     {
         var guard = (HumanMelee)Load("......", "......", "......", "..m...", "....p.")[0];
         guard.brainLoop = Turns(Rot.Left);
+        var attacks = 0;
+        guard.OnAttackPlayerAsObservable().Subscribe(_ => attacks++);
         Turn(V(4, 3));
-        Assert.AreEqual((true, true, "2,3 90"), (guard.inAlert, Icon(guard, "Alert"), At(guard)));
+        Assert.AreEqual((true, true, "2,3 90", 0), (guard.inAlert, Icon(guard, "Alert"), At(guard), attacks));
         Assert.IsFalse(Host.RunUntil(() => In(guard, "Idle Variation"), 30f));
         Turn(V(4, 4), V(5, 4));
         Host.RunSeconds(1f);

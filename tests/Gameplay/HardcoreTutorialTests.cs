@@ -282,7 +282,13 @@ public class HardcoreTutorialTests
     public void Tutorial_OnlyListedZombiesPlayAndRestartRevivesThePlayer()
     {
         var manager = LoadTutorial(secondZombie: true);
+        // Listed again, the corridor's zombie still plays once a turn: a step, not its next turn too.
+        var corridor = Object.FindObjectsOfType<Zombie>().First(z => z.position.x == 1f);
+        corridor.brainLoop = ZombieLoop.Create(ZombieAction.Walk(1), ZombieAction.Rotate(180));
+        manager.RegisterZombie(new[] { corridor });
+        var facing = corridor.transform.forward;
         Walk(At(1, 1));
+        Assert.AreEqual(facing, corridor.transform.forward);
         AreAt(At(1, 1), At(1, 3), At(2, 4));
         Walk(At(0, 1), At(0, 2), At(0, 3)); // beside the zombie, which kills
         Assert.IsTrue(Player.isDead);

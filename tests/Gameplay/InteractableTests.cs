@@ -107,6 +107,9 @@ public class InteractableTests : EntityIntegrationTest_Base
         var c = new[] { 2, 4, 6, 8, 9 }.Select(z => Spawn<Collectable>(z)).ToArray(); // money, a life taken before, clue, life, bullets
         (c[1].rewardType, c[2].rewardType, c[2].clueFile, c[3].rewardType, c[4].rewardType, c[4].bullets) = (Collectable.RewardType.Life,
             Collectable.RewardType.Clue, IntegrationTestUtil.GetAllStages().chapters[0].stages[0].clueFile, Collectable.RewardType.Life, Collectable.RewardType.Bullet, 2);
+        // A life placed without coin particles or a shine, taken before, still pays and rewinds.
+        (c[1].moneyCollectionParticle, c[1].brilhoGameObject) = (null, null);
+        c[1].SaveTurnData();
         progress.StoreKey(c[1].id);
         foreach (var z in new[] { 2, 4, 6, 8, 9 })
         {
@@ -122,6 +125,7 @@ public class InteractableTests : EntityIntegrationTest_Base
         CollectionAssert.AreEqual(new[] { "InGameUI", "InGameUI", "ClueFoundMenu", "LifeFoundMenu", "BulletFoundMenu" }, menus);
         Assert.AreSame(c[2].clueFile, ClueFoundMenu.instance.clueFile);
         Assert.AreEqual(new[] { false, true, false, true, true }, c.Select(x => progress.HasKey(x.id)));
+        Assert.DoesNotThrow(c[1].UndoLastTurn);
         Container.Resolve<StageCompletedSignal>().Fire();
         Assert.IsTrue(c.All(x => progress.HasKey(x.id)));
     }
@@ -130,6 +134,10 @@ public class InteractableTests : EntityIntegrationTest_Base
     public IEnumerator Doors_OpenAndThePadlockWantsAKey()
     {
         var (door, zombie, padlock) = (Spawn<Door>(1), Spawn<Zombie>(2), Spawn<DoorWithPadlock>(3));
+        // A padlock door that opens by its animation has no door transform to save or restore.
+        var animated = Spawn<DoorWithPadlock>(6);
+        (animated.openMode, animated.doorTransform) = (DoorWithPadlock.OpenMode.Animation, null);
+        Assert.DoesNotThrow(() => { animated.SaveTurnData(); animated.UndoLastTurn(); });
         var icons = F<GameIcons>(padlock, "icons");
         yield return null;
         Plan(0, 4); // a kill on the way does not keep the padlock door from its icon
@@ -154,6 +162,16 @@ public class InteractableTests : EntityIntegrationTest_Base
         yield return FliesTo(InGameUI.instance.keyImage);
         player.UndoLastTurn(); key.UndoLastTurn();
         Assert.AreEqual((0, false, true), (player.keyCount, key.alreadyInteracted, key.brilhoGameObject.activeSelf));
+        // A key placed without its glow saves and rewinds all the same.
+        var plain = Spawn<KeyCollectable>(5);
+        plain.brilhoGameObject = null;
+        Assert.DoesNotThrow(() => { plain.SaveTurnData(); plain.UndoLastTurn(); });
+
+        // A show of the caller's own object that asks to keep it leaves it there.
+        var own = new GameObject("Own");
+        ItemShowOffMenu.Show().SetItem(own, false).SetFinalUIPos(() => InGameUI.instance.keyImage.transform.position).DestroyOnEnd(false).Run();
+        yield return new WaitForSeconds(3f);
+        Assert.IsTrue(own != null && ItemShowOffMenu.instance == null);
     }
 
     [UnityTest]
@@ -213,7 +231,7 @@ public class InteractableTests : EntityIntegrationTest_Base
         (zone.transform.position, zone.GetComponent<BoxCollider>().isTrigger, zone.entitiesInside) = (tiles[1].position, true, new List<Entity>());
         var wall = new GameObject().AddComponent<MeshRenderer>();
         wall.sharedMaterial = new Material(Shader.Find("X-Ray"));
-        Container.Inject(wall.gameObject.AddComponent<ToggleInteriorV2>().Set("detectors", new[] { zone }).Set("xRayRenderers", new Renderer[] { wall }));
+        Container.Inject(wall.gameObject.AddComponent<ToggleInteriorV2>().Set("detectors", new[] { zone, null }).Set("xRayRenderers", new Renderer[] { wall }));
         // A dialog after the key, then the timeline once a dialog closes.
         var keyDialog = new GameObject().AddComponent<DialogAfterKeyCollected>();
         (keyDialog.keyCollectable, keyDialog.dialogData) = (Spawn<KeyCollectable>(2).Set("m_canJoinTile", true), ScriptableObject.CreateInstance<DialogData>());

@@ -130,6 +130,16 @@ public class LevelPlayTests
         CollectionAssert.AreEqual(new[] { string.Join(" ", path), "move " + path[1], "move " + path[2], "PlayerEndTurnSignal", "OnEndTurn" }, log.Distinct());
         Assert.IsTrue(tiles.All(t => t.showCount == 0));
         AreNear(path[2], player.position);
+
+        // A walk to the point the player stands on ends there.
+        var ended = false;
+        using (var errors = new LoggedErrors())
+        {
+            player.MovePathObservable(player.position).Subscribe(_ => { }, () => ended = true);
+            Assert.IsTrue(Host.RunUntil(() => ended, 2f));
+            CollectionAssert.IsEmpty(errors);
+        }
+        AreNear(path[2], player.position);
     }
 
     // Job 2
@@ -205,6 +215,12 @@ public class LevelPlayTests
         DemoLevel.WalkPath(V(1, 1));
         Assert.IsTrue(Host.RunUntil(() => Player.isDead, 5f));
         Assert.IsTrue(tile.isFullyBreaked);
+        // The hole opens a second after the step.
+        var animator = tile.GetComponent<Animator>();
+        Host.Frame();
+        Assert.AreEqual(2, animator.GetInteger("breakLevel"));
+        Host.RunSeconds(1.1f);
+        Assert.AreEqual(3, animator.GetInteger("breakLevel"));
         CollectionAssert.AreEqual(new[] { DeathType.FallInHole }, deaths);
 
         // A zombie's step on a cracked tile, announced as the other walkers announce theirs.
@@ -240,6 +256,7 @@ public class LevelPlayTests
         // wall, (0, 0), hole, not a neighbour, back to the start, the box, past the box (twice).
         Plan(() => counts.Add(Player.waypointList.Count), V(2, 0), V(0, 0), V(0, 1), V(0, 2), V(1, 0), V(1, 1), V(1, 2), V(2, 1));
         CollectionAssert.AreEqual(new[] { 1, 2, 2, 2, 1, 2, 2, 2 }, counts);
+        Assert.AreEqual((3, 0), (TileAt(1, 2).GetTilesFromDirection(Vector3.forward).Length, TileAt(1, 2).GetTilesFromDirection(Vector3.zero).Length));
 
         Release();
         AreNear(V(1, 5), Object.FindObjectOfType<BoxDraggable>().position);

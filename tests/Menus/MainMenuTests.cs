@@ -171,6 +171,7 @@ public class MainMenuTests : MainMenuSceneFixture
     {
         var inventory = ReturningPlayer();
         Finish(inventory, 0, 2, clues: true);
+        inventory.AddScoreData(new StageScoreData(Chapters[1].stages[2].buildIndex, true, true, false));
         LoadMainMenu();
         StagesMenu.Show(0, GameMode.History);
         Host.Frame();
@@ -185,6 +186,9 @@ public class MainMenuTests : MainMenuSceneFixture
         Host.Drag(new Vector2(900, 900), new Vector2(300, 900), 4);
         Assert.AreEqual("Chapter 1 / Level 2", Text(clues, "chapterIndexText"));
         Assert.IsFalse(card.GetComponent<Animator>().GetBool("hasClue"), "seen");
+        // Shown again for another chapter, the menu lists that chapter's clue alone.
+        ChapterCluesFoundMenu.Show(Chapters[1], inventory);
+        Assert.AreEqual("Chapter 2 / Level 3", Text(clues, "chapterIndexText"));
 
         AvailableCluesMenu.Show();
         Host.RunSeconds(0.5f);
@@ -383,6 +387,32 @@ public class MainMenuTests : MainMenuSceneFixture
         Host.Click(StagesMenu.instance.chapterDisplays[0].stageDisplays[0].gameObject);
         Host.Frame();
         Assert.AreSame(YourLifeIsOverMainMenu.instance, Top);
+    }
+
+    [Test]
+    public void ChapterCard_TakesAnEmptyStageSlotAndFewerThanEightHardcoreStages()
+    {
+        var chapter = Chapters[0];
+        var (stages, hardcoreStages) = (chapter.stages, chapter.hardcoreStages);
+        try
+        {
+            (chapter.stages, chapter.hardcoreStages) = (stages.Take(7).Append(null).ToArray(), hardcoreStages.Take(2).ToArray());
+            var inventory = ReturningPlayer();
+            Finish(inventory, 0, 7, clues: true);
+            inventory.AddScoreData(new HardcoreMode.HardcoreScoreData(hardcoreStages[0].buildIndex, 10, TimeSpan.FromSeconds(50)));
+            LoadMainMenu();
+            StagesMenu.Show(0, GameMode.Hardcore);
+            Host.Frame();
+            var card = StagesMenu.instance.currentChapterDisplay;
+            Assert.AreEqual(new[] { true, true, false }, card.hardcoreStageDisplays.Take(3).Select(tile => tile.canBePlayed));
+            Assert.AreEqual("07", Text(card, "cluesFoundText"));
+            Click(card, "showCluesButton");
+            Assert.AreEqual(7, ChapterCluesFoundMenu.instance.GetComponentsInChildren<ChapterClueDisplay>().Length);
+        }
+        finally
+        {
+            (chapter.stages, chapter.hardcoreStages) = (stages, hardcoreStages);
+        }
     }
 
     [Test]

@@ -199,6 +199,11 @@ public class ServiceJobTests : ServicesFixture
             Assert.AreEqual(("promo_1", "store"), (promotion.promotionData.productID, settings.promotionMenuToOpen));
             Assert.AreEqual(new[] { "/p/out9.png", "/p/in.png" }, web.Requests);
             Assert.IsTrue(File.Exists(Path.Combine(Application.persistentDataPath, "cachero", "http___cdn.example.com_p_out9.png")));
+
+            // Two banners asking for one new image at once both get it.
+            var loaded = new List<Texture2D>();
+            for (var i = 0; i < 2; i++) Get<IFileCachero>().Load("http://cdn.example.com/p/twice.png").Subscribe(loaded.Add, e => { });
+            Assert.IsTrue(RunUntilReal(() => loaded.Count == 2));
         }
         // Next start, offline: the banners come from the disk copy.
         Host.WebHost = "http://127.0.0.1:" + FreePort();

@@ -97,7 +97,7 @@ namespace AudioSystem
         public AudioSource FindChapterAudio(Scene scene)
         {
             // Scenes not listed in any chapter's stages fall back to the hardcore track.
-            var stageChapter = allStages.chapters.FirstOrDefault(chapter=> chapter.stages.Any(stage=> stage.buildIndex == scene.buildIndex));
+            var stageChapter = allStages.chapters.FirstOrDefault(chapter=> chapter.stages.Any(stage=> stage != null && stage.buildIndex == scene.buildIndex));
 
             if(stageChapter == null)
                 return hardcore;

@@ -145,7 +145,8 @@ namespace Interactables
         private void PlayCoinsAnimation()
         {
             // Spawns a copy of the particle under this object, in addition to the Play call in
-            // GiveReward.
+            // GiveReward; a pickup with no coin particles has none to spawn.
+            if (moneyCollectionParticle == null) return;
             var particle = Instantiate(moneyCollectionParticle, transform);
             particle.Play();
         }
