@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Sirenix.OdinInspector;
 using UniRx;
@@ -123,11 +124,11 @@ public class Inventory : IInventory, ISaveData
         {
             // Returns now when the stored string is missing or unparsable, so a fresh save looks
             // as if the reward was just claimed.
-            return DateTime.TryParse(m_lastDailyReward, out var dateTime) ? dateTime : DateTime.Now;
+            return DateTime.TryParse(m_lastDailyReward, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime) ? dateTime : DateTime.Now;
         }
         set
         {
-            m_lastDailyReward = value.ToString();
+            m_lastDailyReward = value.ToString(CultureInfo.InvariantCulture);
             AutoSave();
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SdkIntegration.CloudSave;
 using UnityEngine;
 using Zenject;
@@ -38,12 +39,12 @@ public class InventorySyncService : IInitializable
 
     public DateTime GetServerSaveTime()
     {
-        return DateTime.TryParse(cloudSave.GetString(LAST_SAVE_TIME), out var dateTime) ? dateTime : default(DateTime);
+        return DateTime.TryParse(cloudSave.GetString(LAST_SAVE_TIME), CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime) ? dateTime : default(DateTime);
     }
 
     public DateTime GetLocalSaveTime()
     {
-        return DateTime.TryParse(PlayerPrefs.GetString(LAST_SAVE_TIME), out var dateTime) ? dateTime : default(DateTime);
+        return DateTime.TryParse(PlayerPrefs.GetString(LAST_SAVE_TIME), CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime) ? dateTime : default(DateTime);
     }
 
     public bool IsServerDataFresh()
@@ -76,7 +77,7 @@ public class InventorySyncService : IInitializable
 
     public void PushDataToServer()
     {
-        var mostRecentSaveTime = DateTime.Now.ToString();
+        var mostRecentSaveTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
         cloudSave.SetString(SAVE_SLOT, JsonUtility.ToJson(inventory));
         cloudSave.SetString(LAST_SAVE_TIME, mostRecentSaveTime);
         PlayerPrefs.SetString(LAST_SAVE_TIME, mostRecentSaveTime);

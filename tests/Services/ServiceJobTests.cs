@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,9 +56,9 @@ public class ServiceJobTests : ServicesFixture
         var cloudInventory = JsonUtility.ToJson(new Inventory("inventory") { m_money = 700 });
         File.WriteAllText(CloudFile, Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, string>
         {
-            ["inventory"] = cloudInventory, ["SyncInventory.lastSaveTime"] = DateTime.Now.AddMinutes(1).ToString(),
+            ["inventory"] = cloudInventory, ["SyncInventory.lastSaveTime"] = DateTime.Now.AddMinutes(1).ToString(CultureInfo.InvariantCulture),
         }));
-        PlayerPrefs.SetString("SyncInventory.lastSaveTime", DateTime.Now.ToString());
+        PlayerPrefs.SetString("SyncInventory.lastSaveTime", DateTime.Now.ToString(CultureInfo.InvariantCulture));
         Launch();
         var inventory = Get<Inventory>();
         Assert.AreEqual(700, inventory.money);
@@ -177,7 +178,7 @@ public class ServiceJobTests : ServicesFixture
 
         // Another device collected "b" later.
         Get<ICloudSave>().SetList("collectableProgress", new List<object> { "b" });
-        Get<ICloudSave>().SetString("SyncCollectableProgress.lastSaveTime", DateTime.Now.AddMinutes(1).ToString());
+        Get<ICloudSave>().SetString("SyncCollectableProgress.lastSaveTime", DateTime.Now.AddMinutes(1).ToString(CultureInfo.InvariantCulture));
         Launch();
         Assert.IsTrue(Get<ICollectableProgress>().HasKey("b"));
         Assert.IsFalse(Get<ICollectableProgress>().HasKey("abc"));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DynamicPromotion.Service;
@@ -81,14 +82,14 @@ public class ServiceRuleTests : ServicesFixture
     [Test]
     public void CloudSync_KeepsLocalDataUnlessTheCloudIsStrictlyNewerAndReadable()
     {
-        var now = DateTime.Now.ToString();
+        var now = DateTime.Now.ToString(CultureInfo.InvariantCulture);
         PlayerPrefs.SetString("SyncCollectableProgress.lastSaveTime", now);
         PlayerPrefs.SetString("SyncInventory.lastSaveTime", now);
         PlayerPrefs.SetString("collectableProgress", "local");
         File.WriteAllText(CloudFile, Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, object>
         {
             ["collectableProgress"] = new[] { "cloud" }, ["SyncCollectableProgress.lastSaveTime"] = now,
-            ["inventory"] = "{\"m_money\":", ["SyncInventory.lastSaveTime"] = DateTime.Now.AddMinutes(1).ToString(),
+            ["inventory"] = "{\"m_money\":", ["SyncInventory.lastSaveTime"] = DateTime.Now.AddMinutes(1).ToString(CultureInfo.InvariantCulture),
         }));
         Launch();
         Assert.IsTrue(Get<ICollectableProgress>().HasKey("local"));
@@ -97,7 +98,7 @@ public class ServiceRuleTests : ServicesFixture
 
         // A newer cloud list that holds something other than keys is not taken either.
         Get<ICloudSave>().SetList("collectableProgress", new List<object> { "cloud", 5 });
-        Get<ICloudSave>().SetString("SyncCollectableProgress.lastSaveTime", DateTime.Now.AddMinutes(1).ToString());
+        Get<ICloudSave>().SetString("SyncCollectableProgress.lastSaveTime", DateTime.Now.AddMinutes(1).ToString(CultureInfo.InvariantCulture));
         Launch();
         Assert.IsTrue(Get<ICollectableProgress>().HasKey("local"));
         Assert.IsFalse(Get<ICollectableProgress>().HasKey("cloud"));
