@@ -37,6 +37,6 @@ public static class LocalizationAssets
 
     static TextAsset PhraseFile(string language)
     {
-        return new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "001_Entities", "Resources", "Localization", language + ".txt")));
+        return new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", language + ".txt")));
     }
 }
