@@ -74,19 +74,19 @@ public static class Parser
             var splitedLine = line.Replace("\\n", "\n").Split(separetor);
 
             var obs = string.Empty;
-            var result = string.Empty;
+            var phrase = string.Empty;
             var key = string.Empty;
 
             if (splitedLine.Length > 0)
                 key = splitedLine[0];
 
             if (splitedLine.Length > 1)
-                result = splitedLine[1].Trim();
+                phrase = splitedLine[1].Trim();
 
             if (splitedLine.Length > 2)
                 obs = splitedLine[2];
 
-            var phase = new Phase(key, result, obs);
+            var phase = new Phase(key, phrase, obs);
 
             phases.Add(phase);
         }
