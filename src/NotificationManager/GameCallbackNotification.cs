@@ -32,9 +32,9 @@ namespace NotificationManager
         public void Dispose()
         {
            // Picks one of nine localized message variants, e.g. "Notification/callback to game 4".
-           int int128 = new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }.Random();
+           int variant = new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }.Random();
 
-            var notifMessage = LocalizationService.GetString($"Notification/callback to game {int128}");
+            var notifMessage = LocalizationService.GetString($"Notification/callback to game {variant}");
             string notId = notificationService.Create()
                                               .SetTitle(notifMessage)
                                               .SetBody(notifMessage)

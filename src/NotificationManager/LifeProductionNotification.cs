@@ -73,8 +73,8 @@ namespace NotificationManager
       {
         // Variant 3 is reserved for the still-producing case above, so the idle case picks from 1,
         // 2, 4 and 5.
-        int int128 = new int[] { 1, 2, 4, 5}.Random();
-        var notifMessage = LocalizationService.GetString($"Notification/life production {int128}");
+        int variant = new int[] { 1, 2, 4, 5}.Random();
+        var notifMessage = LocalizationService.GetString($"Notification/life production {variant}");
         callbackNotificationID = notificationService.Create()
                                                     .SetTitle(notifMessage)
                                                     .SetBody(notifMessage)

@@ -118,9 +118,9 @@ namespace Tutorial
             zombie.SaveTurnData();
         }
 
-        public void RegisterZombie(params Zombie[] zombie)
+        public void RegisterZombie(params Zombie[] zombies)
         {
-            foreach (var z in zombie)
+            foreach (var z in zombies)
             {
                 // Only zombies with no saved snapshot get one, so registering again adds no extra
                 // entry.
@@ -131,16 +131,16 @@ namespace Tutorial
             }
             
             // A zombie already registered is not added again, so its turn runs once.
-            enemies.AddRange(zombie.Except(enemies));
+            enemies.AddRange(zombies.Except(enemies));
         }
         
         public void UnRegisterEnemy(IEnemy enemy) {
             enemies.Remove(enemy);
         }
         
-        public void UnRegisterZombie(params Zombie[] zombie)
+        public void UnRegisterZombie(params Zombie[] zombies)
         {
-            foreach (var z in zombie)
+            foreach (var z in zombies)
             {
                 enemies.Remove(z);
             }

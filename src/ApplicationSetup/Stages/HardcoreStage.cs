@@ -22,12 +22,12 @@ namespace ApplicationSetup.Stages
 
 		public HardcoreMode.HardcoreScoreData? GetScoreData(Inventory inventory)
 		{
-			int num = inventory.hardcoreStageData.FindIndex((HardcoreMode.HardcoreScoreData data) => data.levelBuildIndex == this.buildIndex);
-			if (num <= -1)
+			int index = inventory.hardcoreStageData.FindIndex((HardcoreMode.HardcoreScoreData data) => data.levelBuildIndex == this.buildIndex);
+			if (index <= -1)
 			{
 				return null;
 			}
-			return inventory.hardcoreStageData[num];
+			return inventory.hardcoreStageData[index];
 		}
 
 		public bool IsCompleted(Inventory inventory)

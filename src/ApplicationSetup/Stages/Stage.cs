@@ -20,10 +20,10 @@ namespace ApplicationSetup.Stages
 
 		public StageScoreData GetScoreData(Inventory inventory)
 		{
-			int num = Array.FindIndex<StageScoreData>(inventory.stageData, (StageScoreData data) => data.levelIndex == this.buildIndex);
-			if (num >= 0)
+			int index = Array.FindIndex<StageScoreData>(inventory.stageData, (StageScoreData data) => data.levelIndex == this.buildIndex);
+			if (index >= 0)
 			{
-				return inventory.stageData[num];
+				return inventory.stageData[index];
 			}
 			return StageScoreData.GetEmpty(this.buildIndex);
 		}

@@ -82,7 +82,7 @@ namespace DynamicPromotion.Cache
 					// Do runs before the outer observer sees the texture, so the texture is
 					// already cached when subscribers react.
 					return Observable.FromCoroutine<Texture2D>((IObserver<Texture2D> loadObserver) => this.LoadRoutine(url, loadObserver))
-										.Do( _ => { this.cachedTextures[url] = _; Debug.LogFormat("File \"{0}\" ready and cached", url); })
+										.Do( loadedTexture => { this.cachedTextures[url] = loadedTexture; Debug.LogFormat("File \"{0}\" ready and cached", url); })
 									    .Subscribe( observer );
 				}
 			});

@@ -21,7 +21,7 @@ namespace Project.HardcoreMode
 		public IObservable<int>	OnCountChangedAsObservable => 
 			Observable.FromEvent<int>(
 				onNext => OnCountChanged += onNext,
-				dispose => OnCountChanged -= dispose
+				onNext => OnCountChanged -= onNext
 			);
 
 
@@ -63,11 +63,11 @@ namespace Project.HardcoreMode
 		}
 
 
-		void SetCount(int num)
+		void SetCount(int value)
 		{
-			m_count = num;
+			m_count = value;
 
-			OnCountChanged?.Invoke(num);
+			OnCountChanged?.Invoke(value);
 		}
 	}
 }

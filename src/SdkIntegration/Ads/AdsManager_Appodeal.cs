@@ -112,9 +112,7 @@ namespace SdkIntegration.Ads
             // With no network an error menu shows and no ad is requested, so no reward can follow.
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                var text = LocalizationService.GetString("Misc/no network");
-                
-                ErrorMenu.Show(text);
+                ErrorMenu.Show(LocalizationService.GetString("Misc/no network"));
                 return;
             }
 

@@ -12,7 +12,7 @@ namespace SdkIntegration.Ads {
             this.lifeProduction = lifeProduction;
         }
         
-        public void RequestAdvanceLifeProduction(LifeProduction lifeProduction1)
+        public void RequestAdvanceLifeProduction(LifeProduction ignoredLifeProduction)
         {
             lifeProduction.AdvanceProduction();
         }
