@@ -45,8 +45,7 @@ namespace AudioSystem
             var result = GetAudio(audioName);
             if (result == null) return;
 
-            var reference = result.audioSource;
-            reference.Play();
+            result.audioSource.Play();
         }
 
         public void PlayGroup(string groupName)

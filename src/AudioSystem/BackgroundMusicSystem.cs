@@ -65,7 +65,7 @@ namespace AudioSystem
         public void Initialize()
         {
             // Every scene load retargets the music; the handler is never removed.
-            SceneManager.sceneLoaded += (a, b) => FadeAudioToScene(a);
+            SceneManager.sceneLoaded += (scene, mode) => FadeAudioToScene(scene);
             FadeAudioToScene(SceneManager.GetActiveScene());
         }
         

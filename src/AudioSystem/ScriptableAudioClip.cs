@@ -12,9 +12,9 @@ namespace AudioSystem
         /// <summary>
         /// Throws on a null asset, since the field is read without a check.
         /// </summary>
-        public static implicit operator AudioClip(ScriptableAudioClip audioGroup)
+        public static implicit operator AudioClip(ScriptableAudioClip scriptableAudioClip)
         {
-            return audioGroup.audioClip;
+            return scriptableAudioClip.audioClip;
         }
     }
 }

@@ -53,12 +53,12 @@ namespace AudioSystemV2
 		private void CreateQueue()
 		{
 			this.clipQueue = new Queue<AudioGroupV2Clip>();
-			List<AudioGroupV2Clip> list = this.clips.ToList<AudioGroupV2Clip>();
-			while (list.Count > 0)
+			List<AudioGroupV2Clip> remainingClips = this.clips.ToList<AudioGroupV2Clip>();
+			while (remainingClips.Count > 0)
 			{
-				int index = this.shuffle ? UnityEngine.Random.Range(0, list.Count) : 0;
-				this.clipQueue.Enqueue(list[index]);
-				list.RemoveAt(index);
+				int index = this.shuffle ? UnityEngine.Random.Range(0, remainingClips.Count) : 0;
+				this.clipQueue.Enqueue(remainingClips[index]);
+				remainingClips.RemoveAt(index);
 			}
 		}
 

@@ -31,7 +31,7 @@ namespace Interactables
 
         private void Awake()
         {
-            gameObject.layer = 10;
+            gameObject.layer = Layers.interactable;
 
             var collider = GetComponent<BoxCollider>();
             // A tall collider, 10 units high, makes the box easier to hit with input raycasts.

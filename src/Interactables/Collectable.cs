@@ -70,7 +70,7 @@ namespace Interactables
                 collider.size = collider.size.WithY(10);
             }
 
-            gameObject.layer = 10;
+            gameObject.layer = Layers.interactable;
             // True if this id was collected on an earlier visit.
             reduceEarnings = collectableProgress.HasKey(id);
 
@@ -101,7 +101,7 @@ namespace Interactables
         {
             base.Reset();
 
-            gameObject.layer = 10;
+            gameObject.layer = Layers.interactable;
 
             GetComponent<BoxCollider>().size = Vector3.one * 0.8f;
         }
@@ -112,7 +112,7 @@ namespace Interactables
             id = Guid.NewGuid().ToString();
         }
 
-        private void OnCol(RewardType rewardType)
+        private void OnCollect(RewardType rewardType)
         {
             switch (rewardType)
             {
@@ -207,33 +207,33 @@ namespace Interactables
             switch (rewardType)
             {
                 case RewardType.Money:
-                    int random = UnityEngine.Random.Range(minCoins, maxCoins);
+                    int coins = UnityEngine.Random.Range(minCoins, maxCoins);
                     // A repeat collection gives about 10%: for example, 40 becomes 4 and 32
                     // becomes 3.
-                    if (reduceEarnings) random = Mathf.RoundToInt(random * 0.1f);
-                    inventory.AddMoney(random);
+                    if (reduceEarnings) coins = Mathf.RoundToInt(coins * 0.1f);
+                    inventory.AddMoney(coins);
                     // moneyCollectionParticle plays for any Money reward, including converted
                     // lives and bullets, where one is assigned.
                     if (moneyCollectionParticle != null)
                         moneyCollectionParticle.Play();
-                    OnCol(RewardType.Money);
+                    OnCollect(RewardType.Money);
                     break;
 
                 case RewardType.Clue:
                     temporaryInventory.clueFound = true;
-                    OnCol(RewardType.Clue);
+                    OnCollect(RewardType.Clue);
                     break;
 
                 case RewardType.Life:
                     inventory.life += life;
-                    OnCol(RewardType.Life);
+                    OnCollect(RewardType.Life);
                     // Saved at once rather than on stage completion.
                     Save();
                     break;
 
                 case RewardType.Bullet:
                     inventory.AddBullet(bullets);
-                    OnCol(RewardType.Bullet);
+                    OnCollect(RewardType.Bullet);
                     Save();
                     break;
 

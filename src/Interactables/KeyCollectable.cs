@@ -38,8 +38,7 @@ namespace Interactables
 
         private void Reset()
         {
-            // Layer 10 is used as a fixed index in the editor Reset.
-            gameObject.layer = 10;
+            gameObject.layer = Layers.interactable;
 
             var boxCollider = GetComponent<BoxCollider>();
             boxCollider.center = Vector3.up * 0.5f;

@@ -223,10 +223,10 @@ namespace Interactables
 
 			if (particles.Length > 0)
 			{
-				var bool_particles = (bool)hashtable["particles"];
+				var emissionEnabled = (bool)hashtable["particles"];
 				foreach (var p in particles)
 				{
-					p.enableEmission = bool_particles;
+					p.enableEmission = emissionEnabled;
 				}
 			}
 		}

@@ -25,7 +25,7 @@ namespace AudioSystem.Environment
 
         private CompositeDisposable disposable;
         /// <summary>
-        /// Both events are merged and filtered in Quack so changing mode at runtime takes effect
+        /// Both events are merged and filtered in OnColliderEvent so changing mode at runtime takes effect
         /// without resubscribing.
         /// </summary>
         public override void Init()
@@ -35,7 +35,7 @@ namespace AudioSystem.Environment
             var exit = collider.OnTriggerExitAsObservable().Select(_ => Mode.Exit);
 
             enter.Merge(exit)
-                .Subscribe(Quack)
+                .Subscribe(OnColliderEvent)
                 .AddTo(disposable);
         }
 
@@ -47,7 +47,7 @@ namespace AudioSystem.Environment
             disposable.Dispose();
         }
 
-        public void Quack(Mode activatedMode)
+        public void OnColliderEvent(Mode activatedMode)
         {
             if (mode == activatedMode)
             {

@@ -8,7 +8,7 @@ namespace AudioSystem.Ground
         #if UNITY_EDITOR
         private void Reset()
         {
-            gameObject.layer = 15;
+            gameObject.layer = Layers.groundSound;
             var col = GetComponent<BoxCollider>();
             if (col == null)
             {
