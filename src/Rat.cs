@@ -29,7 +29,7 @@ public class Rat : MonoBehaviour
 	private int pathIndex;
 	private int currentPathIndex = 0;
 
-	private Vector3[] quacks;
+	private Vector3[] pathPoints;
 	private bool idle;
 	private float timeWalking;
 	private float timeToIdle = 5;
@@ -41,13 +41,13 @@ public class Rat : MonoBehaviour
 	{
 		if (useLegacyPathMode)
 		{
-			quacks = obsoletePaths.Select(p => p.position).ToArray();
+			pathPoints = obsoletePaths.Select(p => p.position).ToArray();
 		}
 		else
 		{
-			quacks = new Vector3[pathV2.childCount];
+			pathPoints = new Vector3[pathV2.childCount];
 			for(int i = 0; i < pathV2.childCount; i++)
-				quacks[i] = pathV2.GetChild(i).position;
+				pathPoints[i] = pathV2.GetChild(i).position;
 		}
 	}
 
@@ -59,7 +59,7 @@ public class Rat : MonoBehaviour
 
 	void Update ()
 	{
-		if(idle || quacks.Length == 0)
+		if(idle || pathPoints.Length == 0)
 			return;
 		timeWalking += Time.deltaTime;
 		if (timeWalking > timeToIdle)
@@ -77,16 +77,16 @@ public class Rat : MonoBehaviour
 		{
 			isMovingAnim.Set(true);
 		}
-		var objective = quacks[pathIndex % quacks.Length];
+		var objective = pathPoints[pathIndex % pathPoints.Length];
 		// With the rat already on the target the direction is zero.
 		transform.forward = (objective - transform.position).normalized;
-		var mg = Vector3.MoveTowards(transform.position, objective, Time.deltaTime * speed);
-		transform.position = mg;
-		if (Mathf.Approximately(0, Vector3.Distance(mg, objective)))
+		var newPosition = Vector3.MoveTowards(transform.position, objective, Time.deltaTime * speed);
+		transform.position = newPosition;
+		if (Mathf.Approximately(0, Vector3.Distance(newPosition, objective)))
 		{
 			// PingPong over length minus one walks the points forward then back: for 4 points,
 			// 1,2,3,2,1,0,1...
-			pathIndex = Mathf.RoundToInt(Mathf.PingPong(++currentPathIndex, quacks.Length - 1));
+			pathIndex = Mathf.RoundToInt(Mathf.PingPong(++currentPathIndex, pathPoints.Length - 1));
 		}
 	}
 
@@ -100,7 +100,7 @@ public class Rat : MonoBehaviour
 		Vector3[] points;
 		if (Application.isPlaying)
 		{
-			points = quacks;
+			points = pathPoints;
 		}
 		else
 		{

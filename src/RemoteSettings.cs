@@ -180,16 +180,16 @@ public class RemoteSettings : IRemoteSettings, IInitializable
 			dailyRewardMultiplyerString = "1";
 		}
 		dailyRewardMultiplyerString = dailyRewardMultiplyerString.Replace(',', '.');
-		float num;
+		float multiplier;
 		// Same rules as purchase multipliers: "2,5" gives 2.5 and sets the flag, "abc" stores 1.
-		if (float.TryParse(dailyRewardMultiplyerString, NumberStyles.Float, CultureInfo.InvariantCulture, out num) && num > 1)
+		if (float.TryParse(dailyRewardMultiplyerString, NumberStyles.Float, CultureInfo.InvariantCulture, out multiplier) && multiplier > 1)
 		{
 			hasDailyRewardMultiplier = true;
 		}
-		if (num < 1)
+		if (multiplier < 1)
 		{
-			num = 1;
+			multiplier = 1;
 		}
-		dailyRewardMultiplier = num;
+		dailyRewardMultiplier = multiplier;
 	}
 }

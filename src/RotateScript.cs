@@ -9,8 +9,7 @@ public class RotateScript : MonoBehaviour {
 
         // Multiplying by deltaTime makes speed degrees per second, frame-rate independent, around
         // local Y.
-        float rota = Time.deltaTime * speed;
-        transform.Rotate(0f, rota, 0f);
+        transform.Rotate(0f, Time.deltaTime * speed, 0f);
 
 
     }

@@ -67,18 +67,18 @@ public class SceneLoader : MonoBehaviour
         
         // Stays at 1 when there is no stage data, so only tutorials keyed 1 or lower are picked at
         // random.
-        var levelIndex2 = 1;
+        var furthestLevelIndex = 1;
 
         if (inventory.stageData.Length > 0)
         {
-            levelIndex2 = inventory.stageData.Max(data => data.levelIndex) - 2; //-2 = remove the 2 common levels between all chapters
+            furthestLevelIndex = inventory.stageData.Max(data => data.levelIndex) - 2; //-2 = remove the 2 common levels between all chapters
         }
         
         var tutorialsToLoad = GetAllTutorialsToLoad();
         
         // A tutorial is only forced when the level is past the furthest one reached, so replayed
         // levels fall to the random pick.
-        if (levelIndex > levelIndex2 && tutorialsToLoad.Any(pair => pair.Key == levelIndex))
+        if (levelIndex > furthestLevelIndex && tutorialsToLoad.Any(pair => pair.Key == levelIndex))
         {
             return tutorialsToLoad.First(pair => pair.Key == levelIndex).Value;
         }
@@ -91,7 +91,7 @@ public class SceneLoader : MonoBehaviour
         
         // Caps the random pick at the furthest level reached, so only tutorials already met can
         // show; e.g. furthest 5 allows keys 1 to 5. The first tutorial is always allowed.
-        var maxIndexToLoad = Mathf.Max(1, Mathf.Min(levelIndex2, tutorialsToLoad.Max(pair => pair.Key)));
+        var maxIndexToLoad = Mathf.Max(1, Mathf.Min(furthestLevelIndex, tutorialsToLoad.Max(pair => pair.Key)));
         return tutorialsToLoad.Where(pair => pair.Key <= maxIndexToLoad).Random().Value;
     }
     

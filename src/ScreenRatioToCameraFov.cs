@@ -58,9 +58,9 @@ public class ScreenRatioToCameraFov : MonoBehaviour
     [Button(ButtonSizes.Small)]
     public void EvaluateCurrent()
     {
-        var vector = GetMainGameViewSize();
-        var heightf = vector.y;
-        var widthf = vector.x;
+        var gameViewSize = GetMainGameViewSize();
+        var heightf = gameViewSize.y;
+        var widthf = gameViewSize.x;
         var fov = Evaluate(heightf, widthf);
         GetComponent<Camera>().fieldOfView = fov;
     }

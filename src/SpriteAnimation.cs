@@ -20,7 +20,7 @@ public class SpriteAnimation : MonoBehaviour
 
     void Update()
     {
-        if (Time.time <= last + (1f / (float) fps))
+        if (Time.time <= last + (1f / fps))
             return;
 
         last = Time.time;

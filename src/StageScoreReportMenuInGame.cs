@@ -90,18 +90,18 @@ public class StageScoreReportMenuInGame : Menu<StageScoreReportMenuInGame>
     {
         audioSource.PlayOneShot(endStageClip);
 
-        var list = new List<GameObject>();
+        var lines = new List<GameObject>();
         if (scoreData.finished)
-            list.Add(levelFinishLineGo);
+            lines.Add(levelFinishLineGo);
 
         if (scoreData.killedAllEnemies)
-            list.Add(allEnemiesDeadLineGo);
+            lines.Add(allEnemiesDeadLineGo);
 
         if (scoreData.clueFound)
-            list.Add(clueFoundLineGo);
+            lines.Add(clueFoundLineGo);
 
         // The order is finish, all enemies, clue; the nth skull sound reveals the nth line.
-        linesToActivate = list.ToArray();
+        linesToActivate = lines.ToArray();
 
         UpdateProgressUI();
     }

@@ -62,7 +62,7 @@ public class Tile : MonoBehaviour {
     /// &amp;&amp; binds tighter than ||, so an occupied tile is joinable only if its interactable
     /// allows it.
     /// </summary>
-    public bool canJoin => isEmpty || TryGetObject<IInteractable>(out var obj) && obj.canJoinTile;
+    public bool canJoin => isEmpty || TryGetObject<IInteractable>(out var interactable) && interactable.canJoinTile;
 
     public bool hasInteractable => GetInteractable() != null;
 
@@ -216,7 +216,7 @@ public class Tile : MonoBehaviour {
         // OrderBy is stable, so equal priorities keep the order of the hits, and RaycastAll does
         // not sort its hits.
         var result = hits.Select(hit => hit.transform.GetComponent<T>())
-            .Where(arg1 => arg1 != null)
+            .Where(hitObject => hitObject != null)
             .OrderBy(interactable => GetPriority(interactable.GetType()))
             .FirstOrDefault();
 
@@ -232,7 +232,7 @@ public class Tile : MonoBehaviour {
     public Zombie GetZombie() {
         // Only layer 11 is tested, and only the first hit.
         if (Physics.Raycast(transform.position.WithY(-10), Vector3.up, out var hit, Mathf.Infinity,
-            1 << 11)) {
+            1 << Layers.zombie)) {
             Zombie interactable = hit.transform.GetComponent<Zombie>();
             if (interactable != null) {
                 return interactable;
@@ -292,7 +292,7 @@ public class Tile : MonoBehaviour {
     //If a cube is between this tile and the destiny tile then it detects a wall
     public static bool HasWall(Vector3 a, Vector3 b) {
         // Only colliders on layer 12 count as walls.
-        const int layerMask = 1 << 12;
+        const int layerMask = 1 << Layers.wall;
         return Physics.Linecast(a, b, layerMask);
     }
 
@@ -358,7 +358,7 @@ public class Tile : MonoBehaviour {
         Vector3 endPosition = new Vector3(point.x, -2000, point.z);
 
         // Tiles are found only on layer 9.
-        int layerMask = 1 << 9;
+        int layerMask = 1 << Layers.tile;
 
         RaycastHit hit;
         if (Physics.Linecast(startPosition, endPosition, out hit, layerMask)) {
@@ -392,9 +392,9 @@ public class Tile : MonoBehaviour {
         var distance = Mathf.RoundToInt(Vector3.Distance(initialPoint, endPoint));
         var result = new System.Collections.Generic.List<Tile>();
         for (int i = 0; i <= distance; i++) {
-            Tile q;
-            if (TryGetTileAtPoint(initialPoint + dir * i, out q) && !result.Contains(q)) {
-                result.Add(q);
+            Tile tile;
+            if (TryGetTileAtPoint(initialPoint + dir * i, out tile) && !result.Contains(tile)) {
+                result.Add(tile);
             }
         }
 
@@ -455,7 +455,7 @@ public class Tile : MonoBehaviour {
         var ray = cam.ScreenPointToRay(screenPoint);
 
         // Only layer 9 is hit, at any distance.
-        if (Physics.Raycast(ray, out var hit, float.MaxValue, 1 << 9)) {
+        if (Physics.Raycast(ray, out var hit, float.MaxValue, 1 << Layers.tile)) {
             var tile = hit.collider.GetComponent<Tile>();
             if (tile != null) {
                 return tile;

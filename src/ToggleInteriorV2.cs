@@ -43,7 +43,7 @@ public class ToggleInteriorV2 : MonoBehaviour
     /// Writes to renderer.materials, which gives each renderer its own material instances, so other
     /// objects sharing the material are not affected.
     /// </summary>
-    private void Set(float quack)
+    private void Set(float transparency)
     {
         foreach (var renderer in xRayRenderers)
         {
@@ -51,7 +51,7 @@ public class ToggleInteriorV2 : MonoBehaviour
 
             foreach (var material in renderer.materials)
             {
-                material.SetFloat("_Transparency", quack);
+                material.SetFloat("_Transparency", transparency);
             }
         }
     }

@@ -64,7 +64,7 @@ public class TutorialMainMenu : MonoBehaviour
         // Lock every nav button so only the focused one can be pressed.
         foreach (var nav in navs.entries)
             nav.button.interactable = false;
-        var defaultProductionDurationInMinutes = lifeProduction.productionDuration;
+        var defaultProductionDuration = lifeProduction.productionDuration;
         // Production is shortened to 5 s to match the 5 s wait below. The first click starts it
         // and the second collects it. The real duration is restored afterwards.
         lifeProduction.productionDuration = TimeSpan.FromSeconds(5);
@@ -77,7 +77,7 @@ public class TutorialMainMenu : MonoBehaviour
         lifeProductionButton.interactable = true;
         yield return lifeProductionButton.OnClickAsObservable().Take(1).StartAsCoroutine();
         lifeProductionButton.interactable = false;
-        lifeProduction.productionDuration = defaultProductionDurationInMinutes;
+        lifeProduction.productionDuration = defaultProductionDuration;
         UndoFocus(lifeProductionFocus);
         // Push the overlay behind the menu so it stops covering it.
         go.transform.SetAsFirstSibling();
