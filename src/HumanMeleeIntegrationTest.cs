@@ -208,7 +208,7 @@ public class HumanMeleeIntegrationTest : EntityIntegrationTest_Base
     public IEnumerator ChasePlayer_HoleOnTheWayLevel1_KillPlayer()
     {
         // Set tiles from 0 to 7 along Vector3.forward direction
-        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * (float)i)).ToArray();
+        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * i)).ToArray();
 
         // Remove tile 1 (Vector3.forward);
         UnityEngine.Object.DestroyImmediate(tiles[1].gameObject);
@@ -236,7 +236,7 @@ public class HumanMeleeIntegrationTest : EntityIntegrationTest_Base
     public IEnumerator ChasePlayer_HoleOnTheWayLevel2_HumanFallInTheHole()
     {
         // Set tiles from 0 to 7 along Vector3.forward direction
-        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * (float)i)).ToArray();
+        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * i)).ToArray();
 
         // Remove tile 1 (Vector3.forward);
         UnityEngine.Object.DestroyImmediate(tiles[1].gameObject);
@@ -264,7 +264,7 @@ public class HumanMeleeIntegrationTest : EntityIntegrationTest_Base
     public IEnumerator ChasePlayer_NothingBlockingTheWay_KillPlayer()
     {
         // Set tiles from 0 to 7 along Vector3.forward direction
-        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * (float)i)).ToArray();
+        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * i)).ToArray();
 
         // Alert human
         PlayerDetected();
@@ -285,7 +285,7 @@ public class HumanMeleeIntegrationTest : EntityIntegrationTest_Base
     public IEnumerator ChasePlayer_PlayerOverTheHoleLevel_KillPlayer([Values(0, 1)]int holeLevel)
     {
         // Set tiles from 0 to 7 along Vector3.forward direction
-        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * (float)i)).ToArray();
+        Tile[] tiles = Enumerable.Range(0, 8).Select(i => CreateTile(Vector3.forward * i)).ToArray();
 
         // Remove tile 0 (Vector3.zero);
         Object.DestroyImmediate(tiles[0].gameObject);

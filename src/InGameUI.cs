@@ -225,10 +225,10 @@ public class InGameUI : Menu<InGameUI>
 
 		// Holding the button turns on overview mode and releasing it turns it off; the player is
 		// disabled while the button is held.
-		var pointerUploads = togglePanoramaModeButton.OnPointerUpAsObservable().Select(_ => false);
+		var pointerUps = togglePanoramaModeButton.OnPointerUpAsObservable().Select(_ => false);
 		var pointerDowns   = togglePanoramaModeButton.OnPointerDownAsObservable().Select(_ => true);
 
-		Observable.Merge(pointerDowns, pointerUploads)
+		Observable.Merge(pointerDowns, pointerUps)
 			.Where(_ => togglePanoramaModeButton.interactable)
 			.Do(isDown => player.enabled = !isDown)
 			.Subscribe(isDown =>

@@ -222,7 +222,7 @@ public class MainMenu : Menu<MainMenu>
         LocalizationService.instance.OnCurrentLanguageChange -= OnCurrentLanguageChange;
     }
 
-    void OnCurrentLanguageChange(Renbevan.LocalizationTool.Language obj)
+    void OnCurrentLanguageChange(Renbevan.LocalizationTool.Language language)
     {
         // Rebuilt from the stored numbers because the localized words change with the language.
         currentStageText.text = $"{chaptString} {currentChapter} / {levelString} {currentStage}";

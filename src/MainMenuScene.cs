@@ -52,8 +52,8 @@ public class MainMenuScene : MonoBehaviour
 			{
                 for (int i = 0; i < scenesAvailableButtons.Length; i++)
                 {
-                    Button v = scenesAvailableButtons[i];
-					v.GetComponent<Image>().color = ( v == curButton ) ? Color.white : Color.clear;
+                    Button sceneButton = scenesAvailableButtons[i];
+					sceneButton.GetComponent<Image>().color = ( sceneButton == curButton ) ? Color.white : Color.clear;
                 }
                 this.sceneToLoad = selectedScene + 3;
 			});
@@ -86,14 +86,14 @@ public class MainMenuScene : MonoBehaviour
 			{
 				curBG = backgrounds[0];
 			}
-			GameObject gameObject = GetRandom((from b in backgrounds
+			GameObject nextBG = GetRandom((from b in backgrounds
 			where b != curBG
 			select b).ToArray<GameObject>());
-			Image image = curBG.GetComponent<Image>();
-			Image image2 = gameObject.GetComponent<Image>();
-			image.DOFade(0f, 2f);
-			image2.DOFade(1f, 2f);
-			curBG = gameObject;
+			Image curImage = curBG.GetComponent<Image>();
+			Image nextImage = nextBG.GetComponent<Image>();
+			curImage.DOFade(0f, 2f);
+			nextImage.DOFade(1f, 2f);
+			curBG = nextBG;
 		}).AddTo(this);
 	}
 
@@ -102,8 +102,8 @@ public class MainMenuScene : MonoBehaviour
 		SceneLoader.LoadScene(sceneIndex);
 	}
 
-	private GameObject GetRandom(GameObject[] oo)
+	private GameObject GetRandom(GameObject[] candidates)
 	{
-		return oo[UnityEngine.Random.Range(0, oo.Length)];
+		return candidates[UnityEngine.Random.Range(0, candidates.Length)];
 	}
 }

@@ -387,15 +387,15 @@ public class Player : Entity, IEntity, IZombieEnemy
     private IEnumerator MoveBoxRoutine(BoxDraggable box, Vector3 playerTarget, Vector3 boxTarget)
     {
         var direction = (boxTarget - box.position).WithY(0).normalized;
-        var tiles = Mathf.RoundToInt(Vector3.Distance(box.position.WithY(0), boxTarget.WithY(0)));
+        var tileCount = Mathf.RoundToInt(Vector3.Distance(box.position.WithY(0), boxTarget.WithY(0)));
         state = PlayerState.MovingBox;
         anim.SetBool(Keys.isPushing, true);
         box.BeginDrag();
 
-        for (var i = 1; i <= tiles && !isDead; i++)
+        for (var i = 1; i <= tileCount && !isDead; i++)
         {
             var boxPosition = box.position + direction;
-            var playerPosition = i == tiles ? playerTarget : position + direction;
+            var playerPosition = i == tileCount ? playerTarget : position + direction;
             box.transform.DOMove(boxPosition, pushTileDuration).SetEase(Ease.Linear);
             yield return transform.DOMove(playerPosition, pushTileDuration).SetEase(Ease.Linear).WaitForCompletion();
             if (!isDead) entityMoveSignal.Fire(this);
