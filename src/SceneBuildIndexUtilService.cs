@@ -13,11 +13,11 @@ public class SceneBuildIndexUtilService
     }
     
     [Pure]
-    public MyStruct Evaluate(int sceneIndex)
+    public ChapterAndLevel Evaluate(int sceneIndex)
     {
         // Both lookups scan the same chapter table, so an unknown scene index gives -1 for both
         // chapter and level.
-        return new MyStruct(GetChapterIndex(sceneIndex), GetStageIndex(sceneIndex));
+        return new ChapterAndLevel(GetChapterIndex(sceneIndex), GetStageIndex(sceneIndex));
     }
     
     [Pure]
@@ -78,7 +78,7 @@ public class SceneBuildIndexUtilService
     }
     
     [Pure]
-    public MyStruct EvaluateCurrentScene()
+    public ChapterAndLevel EvaluateCurrentScene()
     {
         var sceneIndex = SceneManager.GetActiveScene().buildIndex;
 
@@ -86,12 +86,12 @@ public class SceneBuildIndexUtilService
     }
     
     [Serializable]
-    public struct MyStruct
+    public struct ChapterAndLevel
     {
         public int chapterIndex;
         public int levelIndex;
         
-        public MyStruct(int chapterIndex, int levelIndex)
+        public ChapterAndLevel(int chapterIndex, int levelIndex)
         {
             this.chapterIndex = chapterIndex;
             this.levelIndex = levelIndex;

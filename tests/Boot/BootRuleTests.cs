@@ -83,7 +83,7 @@ public class BootRuleTests : BootFixture
         var levels = Project.Resolve<SceneBuildIndexUtilService>();
         Assert.AreEqual("Chapter 1, Level 8", levels.Evaluate(ScenesFromBuildSettings.GetSceneIndexByName("Chapter 1 Hardcore 8")).ToString());
         Assert.AreEqual("Chapter 2, Level 2", levels.Evaluate(ScenesFromBuildSettings.GetSceneIndexByName("Chapter 2 Level 2")).ToString());
-        Assert.AreEqual(new SceneBuildIndexUtilService.MyStruct(-1, -1), levels.Evaluate(2));
+        Assert.AreEqual(new SceneBuildIndexUtilService.ChapterAndLevel(-1, -1), levels.Evaluate(2));
         Assert.AreEqual(1, errors.Count);
         errors.Clear();
     }
