@@ -8,7 +8,7 @@ namespace Entities
 {
 	/// <summary>
 	/// Moves a flying creature between waypoints that are the children of rootPoints, linking two
-	/// waypoints when no collider on layer 12 lies between them.
+	/// waypoints when no collider on the wall layer lies between them.
 	/// </summary>
 	public class RavenTravelManager : MonoBehaviour
 	{
@@ -32,9 +32,8 @@ namespace Entities
 			// neighbors.
 			foreach (Transform neibor in root)
 			{
-				// 4096 is the mask for layer 12 alone, so only colliders on that layer block a
-				// link.
-				if (!Physics.Linecast(node.position, neibor.position, 4096))
+				// Only colliders on the wall layer block a link.
+				if (!Physics.Linecast(node.position, neibor.position, 1 << Layers.wall))
 				{
 					neibors.Add(neibor);
 				}

@@ -45,10 +45,9 @@ namespace Entities
 		public static void RestoreAnimationState(IDictionary hashtable, Animator animator)
 		{
 			// Throws if the dictionary has no saved state for this animator.
-			int num = (int)hashtable["animation/currentAnimation"];
 			// Plays the state first and sets parameters after it, so the restored values take
 			// effect from that state.
-			animator.Play(num, 0);
+			animator.Play((int)hashtable["animation/currentAnimation"], 0);
 			foreach (AnimatorControllerParameter parametr in animator.parameters)
 			{
 				// A parameter missing from the save gives null here and the switch below throws.
@@ -65,8 +64,7 @@ namespace Entities
 						animator.SetBool(animationSaveData.nameHash, (bool)animationSaveData.value);
 						break;
 					case AnimatorControllerParameterType.Trigger:
-						bool value = (bool)animationSaveData.value;
-						if (value)
+						if ((bool)animationSaveData.value)
 						{
 							animator.SetTrigger(animationSaveData.nameHash);
 						}

@@ -64,9 +64,9 @@ namespace Entities.Human
         {
             var gameObjects = new GameObject[] {rootGO, interactionGO, stunGO, atentionGO, questionGO, killGO, padlockGO};
 
-            foreach (var gameObject in gameObjects)
+            foreach (var icon in gameObjects)
             {
-                gameObject.SetActive(false);
+                icon.SetActive(false);
             }
         }
     }

@@ -186,17 +186,17 @@ namespace Entities.Human
             if (player == null || player.isDead || isDead || isStunned) return;
 
             Vector3 enemyForward;
-            var tileOnRight = detector.GetEntityFromDirection(Direction.Right);
-            var tileOnLeft = detector.GetEntityFromDirection(Direction.Left);
+            var entityOnRight = detector.GetEntityFromDirection(Direction.Right);
+            var entityOnLeft = detector.GetEntityFromDirection(Direction.Left);
 
             // The attack-facing prefers an occupied tile on the right, then one on the left, then
             // straight ahead. This base direction, not the tween's end rotation, is what the angle
             // below is measured from.
-            if (tileOnRight != null)
+            if (entityOnRight != null)
             {
                 enemyForward = transform.right;
             }
-            else if (tileOnLeft != null)
+            else if (entityOnLeft != null)
             {
                 enemyForward = -transform.right;
             }
@@ -280,14 +280,14 @@ namespace Entities.Human
 
             // Only the guard's tile neighbours are checked for the player. Facing and walls are
             // not considered.
-            var isPlayerTileNeighbour = enemyTile.GetNeighbors().FirstOrDefault(y => y.GetObject<Player>());
-            return isPlayerTileNeighbour != null;
+            var playerNeighbourTile = enemyTile.GetNeighbors().FirstOrDefault(y => y.GetObject<Player>());
+            return playerNeighbourTile != null;
         }
 
         public bool CanWalk()
         {
-            Vector3 nextTileDirection = transform.position + transform.forward;
-            var nextTile = Tile.GetTileAtPoint(nextTileDirection);
+            Vector3 nextTilePoint = transform.position + transform.forward;
+            var nextTile = Tile.GetTileAtPoint(nextTilePoint);
 
             // The tile ahead is one world unit along forward, so this relies on a one-unit grid
             // and a yaw aligned to it.
@@ -455,7 +455,7 @@ namespace Entities.Human
             {
                 anim.OnDetectEnemy(EnemyDetectedDirection.Forward);
 
-                var pp = player.position;
+                var playerPosition = player.position;
                 icons.ShowAlertIcon(true);
 
                 // rotate to left
@@ -465,7 +465,7 @@ namespace Entities.Human
                 yield return transform.DORotate(rotToLeft.eulerAngles, 0.3f).SetEase(Ease.Linear).WaitForCompletion();
                 transform.eulerAngles = transform.eulerAngles.WithY(Mathf.RoundToInt(transform.eulerAngles.y / 90f) * 90);
 
-                playerLastDetectedPoint = pp;
+                playerLastDetectedPoint = playerPosition;
                 // Storing the predicted turn as the previous one keeps the skip-turn prediction in
                 // step with the pose the guard now holds.
                 skipTurn.prevTurnData = nextTurn;
@@ -473,7 +473,7 @@ namespace Entities.Human
             else if (detector.TryGetEntityFromDirection(Direction.Right, out player))
             {
                 anim.OnDetectEnemy(EnemyDetectedDirection.Forward);
-                var pp = player.position;
+                var playerPosition = player.position;
                 icons.ShowAlertIcon(true);
 
                 // rotate to right
@@ -481,7 +481,7 @@ namespace Entities.Human
                 yield return transform.DORotate(rotToRight.eulerAngles, 0.3f).SetEase(Ease.Linear).WaitForCompletion();
                 transform.eulerAngles = transform.eulerAngles.WithY(Mathf.RoundToInt(transform.eulerAngles.y / 90f) * 90);
 
-                playerLastDetectedPoint = pp;
+                playerLastDetectedPoint = playerPosition;
                 skipTurn.prevTurnData = nextTurn;
                 // Only the right-turn branch sets the animator alert flag here.
                 anim.inAlert = true;

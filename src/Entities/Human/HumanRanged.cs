@@ -163,7 +163,7 @@ namespace Entities.Human {
                 // Front direction of the melee strike: the side the player was detected on, else
                 // straight ahead.
                 Vector3 newForward;
-                var vectorToEnemy = player.transform.forward;
+                var playerForward = player.transform.forward;
                 if (detector.GetEntityFromDirection<Player>(Direction.Right))
                 {
                     newForward = transform.right;
@@ -178,7 +178,7 @@ namespace Entities.Human {
                 }
                 // Signed angle in quarter turns between that front and the player's facing; e.g.
                 // 90 degrees gives 1 (Right), -90 gives -1 (Left), 0 or 180 give Forward.
-                var angle = Mathf.RoundToInt(Vector3.SignedAngle(newForward, vectorToEnemy, Vector3.up) / 90f);
+                var angle = Mathf.RoundToInt(Vector3.SignedAngle(newForward, playerForward, Vector3.up) / 90f);
 
                 switch (angle) {
                     case 0:

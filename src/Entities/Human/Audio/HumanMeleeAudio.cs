@@ -99,7 +99,7 @@ namespace Entities.Human.Audio
 		}
 
 
-		private void OnTurnChanged([NotNull] GameManager.Turn obj) => ignoreDetectionSound = false;
+		private void OnTurnChanged([NotNull] GameManager.Turn turn) => ignoreDetectionSound = false;
 
 
         private void OnDetectPlayer()
@@ -217,9 +217,9 @@ namespace Entities.Human.Audio
 		
 		private void CheckGroundSound()
 		{
-			// Only layer 15 is cast against, starting one unit above the guard so the ray begins
-			// over the ground collider it is meant to hit.
-			var didHit = Physics.Raycast(transform.position + Vector3.up, Vector3.down, out var hit, float.MaxValue, 1 << 15);
+			// Only the groundSound layer is cast against, starting one unit above the guard so the
+			// ray begins over the ground collider it is meant to hit.
+			var didHit = Physics.Raycast(transform.position + Vector3.up, Vector3.down, out var hit, float.MaxValue, 1 << Layers.groundSound);
 			AudioGroup walkSound = null;
 
 			if (didHit)

@@ -45,11 +45,11 @@ namespace Entities.Human.SkipTurn {
             if (playerInstance != null) {
                 var from = human.position;
                 var to = playerInstance.position;
-                var playerToMe = (to - from).normalized;
+                var towardsPlayer = (to - from).normalized;
 
                 // Path is checked up to the tile before the player, so the player's own tile
                 // doesn't count as an obstacle.
-                if (!WillBeInteruptedOnTheWay(from, to - playerToMe, ref data)) {
+                if (!WillBeInteruptedOnTheWay(from, to - towardsPlayer, ref data)) {
                     data.playerInstance = playerInstance;
                     data.shouldKillPlayer = true;
                     data.playerHasDetected = true;
@@ -104,8 +104,8 @@ namespace Entities.Human.SkipTurn {
             var direction = (to - from).normalized;
             for (var i = 1; i <= dist; i++) {
                 var point = from + (direction * i);
-                var script = Tile.GetTileAtPoint(point);
-                if (script is BreakableTile breakableTile) {
+                var pathTile = Tile.GetTileAtPoint(point);
+                if (pathTile is BreakableTile breakableTile) {
                     // A fully broken tile stops the guard one tile before it; a tile one step from
                     // breaking is walked onto.
                     if (breakableTile.isFullyBreaked) {
@@ -115,20 +115,20 @@ namespace Entities.Human.SkipTurn {
                         return true;
                     }
                     else if (breakableTile.breakSteps == 1) {
-                        data.position = script.position;
+                        data.position = pathTile.position;
                         data.eulerAngles = human.transform.eulerAngles;
                         data.hasHoleOnTheWay = true;
                         return true;
                     }
                 }
                 // Leaving the grid ends the scan without an interruption.
-                if (script == null) {
+                if (pathTile == null) {
                     return false;
                 }
 
                 // An object that can't share a tile stops the guard on the previous tile, facing
                 // the travel direction.
-                if (script.TryGetObject(out IInteractable interactable) && interactable.canJoinTile == false) {
+                if (pathTile.TryGetObject(out IInteractable interactable) && interactable.canJoinTile == false) {
                     var pointBeforeObstacle = point - direction;
                     data.position = Tile
                         .TryGetTileAtPoint(pointBeforeObstacle, out Tile tile)
@@ -140,16 +140,16 @@ namespace Entities.Human.SkipTurn {
 
                 // A zombie beside any path tile that would strike stops the guard there, turned to
                 // face it.
-                var leftNeighbor = script.GetNeighborFromDirection(-human.transform.right);
-                if (leftNeighbor != null && leftNeighbor.TryGetObject<global::Zombie>(out var zombieL) && ZombieWillKillMe(script.position, direction, zombieL)) {
-                    data.position = script.position;
+                var leftNeighbor = pathTile.GetNeighborFromDirection(-human.transform.right);
+                if (leftNeighbor != null && leftNeighbor.TryGetObject<global::Zombie>(out var zombieL) && ZombieWillKillMe(pathTile.position, direction, zombieL)) {
+                    data.position = pathTile.position;
                     data.eulerAngles = (Quaternion.AngleAxis(-90, Vector3.up) * human.transform.rotation).eulerAngles;
                     return true;
                 }
 
-                var rightNeighbor = script.GetNeighborFromDirection(human.transform.right);
-                if (rightNeighbor != null && rightNeighbor.TryGetObject<global::Zombie>(out var zombieR) && ZombieWillKillMe(script.position, direction, zombieR)) {
-                    data.position = script.position;
+                var rightNeighbor = pathTile.GetNeighborFromDirection(human.transform.right);
+                if (rightNeighbor != null && rightNeighbor.TryGetObject<global::Zombie>(out var zombieR) && ZombieWillKillMe(pathTile.position, direction, zombieR)) {
+                    data.position = pathTile.position;
                     data.eulerAngles = (Quaternion.AngleAxis(90, Vector3.up) * human.transform.rotation).eulerAngles;
                     return true;
                 }
@@ -180,8 +180,8 @@ namespace Entities.Human.SkipTurn {
         }
 
         private static bool ZombiePositionCanKillMe(Vector3 myPosition, Vector3 myForward, Vector3 zombiePosition, Vector3 zombieForward) {
-            var zombieToMeVector = (zombiePosition - myPosition).normalized;
-            var cross = Vector3.Cross(zombieToMeVector, myForward);
+            var towardsZombie = (zombiePosition - myPosition).normalized;
+            var cross = Vector3.Cross(towardsZombie, myForward);
             var dotCross = Vector3.Dot(cross, Vector3.up);
             // Negative up-component of the cross product puts the zombie on the guard's right.
             var zombieIsOnMyRight = dotCross < 0;
@@ -270,11 +270,11 @@ namespace Entities.Human.SkipTurn {
         }
 
         private void CalculateAfterTurnDetection(ref SkipTurnData data) {
-            var playerPosition = detector.DetectWithoutTransform<Player>(data.position, data.forward);
-            if (playerPosition) {
+            var player = detector.DetectWithoutTransform<Player>(data.position, data.forward);
+            if (player) {
                 data.playerHasDetected = true;
-                data.playerInstance = playerPosition;
-                data.meleeNextSeekPoint = playerPosition.position;
+                data.playerInstance = player;
+                data.meleeNextSeekPoint = player.position;
             }
         }
 

@@ -88,12 +88,12 @@ namespace Entities.Human.SkipTurn
                 -right
             };
             // Checks each tile along the path, excluding the origin and the final tile, casting
-            // left and right on layer 8 for a Player.
+            // left and right on the player layer for a Player.
             for (var i = 1; i < len; i++)
             {
                 foreach (var direction in directions)
                 {
-                    if (Physics.Raycast(origin + (forward * i), direction, out var hit, Mathf.Infinity, 1 << 8))
+                    if (Physics.Raycast(origin + (forward * i), direction, out var hit, Mathf.Infinity, 1 << Layers.player))
                     {
                         if (hit.transform.GetComponent<global::Player>())
                         {

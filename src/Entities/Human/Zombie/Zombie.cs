@@ -162,12 +162,12 @@ using Object = UnityEngine.Object;
 
         private void BeginDeadByGas()
         {
-            var anim = GetComponent<Animator>();
+            var zombieAnimator = GetComponent<Animator>();
             isDead = true;
-            anim.SetBool("isDead", true);
+            zombieAnimator.SetBool("isDead", true);
             // Normalized time 1 jumps straight to the end of the state, so no death animation
             // plays.
-            anim.Play(1006973463, 0, 1f);
+            zombieAnimator.Play(1006973463, 0, 1f);
         }
 
         private bool PassInitialEvents()
@@ -206,9 +206,9 @@ using Object = UnityEngine.Object;
         {
             // The wall check here is made again on the tiles themselves, on top of the check in
             // the raycast.
-            if (TryGetEnemy(out var player) && !player.isDead && !HasWall(GetTile(), Tile.GetTileAtPoint(player.position)))
+            if (TryGetEnemy(out var enemy) && !enemy.isDead && !HasWall(GetTile(), Tile.GetTileAtPoint(enemy.position)))
             {
-                AttackEnemy(player);
+                AttackEnemy(enemy);
                 return true;
             }
 
@@ -227,28 +227,28 @@ using Object = UnityEngine.Object;
             return TryGetEnemyFromSides(transform.position, out enemy);
         }
 
-        public bool TryGetEnemyFromSides(Vector3 position, out IZombieEnemy player)
+        public bool TryGetEnemyFromSides(Vector3 position, out IZombieEnemy enemy)
         {
             // Only the front, left and right sides are checked, in that order. A player directly
             // behind is never detected.
             var front = TryGetEnemyFromDirection(
                 position,
                 transform.forward,
-                out player
+                out enemy
             );
             if (front) return true;
 
             var left = TryGetEnemyFromDirection(
                 position,
                 -transform.right,
-                out player
+                out enemy
             );
             if (left) return true;
 
             var right = TryGetEnemyFromDirection(
                 position,
                 transform.right,
-                out player
+                out enemy
             );
             if (right) return true;
             return false;
@@ -262,14 +262,14 @@ using Object = UnityEngine.Object;
 
             Debug.DrawRay(ray.origin, ray.direction, Color.red);
 
-            int layer = (1 << 8) + (1 << 12) + (1 << 14);
-            var hits = new RaycastHit();
-            if (Physics.Raycast(ray, out hits, 1f, layer))
+            int layerMask = (1 << Layers.player) + (1 << Layers.wall) + (1 << Layers.human);
+            var hit = new RaycastHit();
+            if (Physics.Raycast(ray, out hit, 1f, layerMask))
             {
                 // A hit behind a wall between the two tiles does not count.
-                if (!Tile.HasWall(position, hits.transform.position))
+                if (!Tile.HasWall(position, hit.transform.position))
                 {
-                    enemy = hits.transform.GetComponent<IZombieEnemy>();
+                    enemy = hit.transform.GetComponent<IZombieEnemy>();
                     return enemy != null;
                 }
             }
@@ -315,8 +315,7 @@ using Object = UnityEngine.Object;
             // Eating lasts three turns. EndTurn counts it down, and ProcessTurn skips normal turns
             // while it is above zero.
             eatingCount = 3;
-            // ProcessTurn skips normal turns while this is true. In the code shown, only a rewind
-            // sets it back.
+            // ProcessTurn skips normal turns while this is true. Only a rewind sets it back.
             inIdleAfterEat = true;
             AudioSource.PlayClipAtPoint(attackClip, transform.position);
         }
@@ -624,8 +623,7 @@ using Object = UnityEngine.Object;
             // The same quarter-turn rounding: 184 degrees gives round(2.04) = 2, which is 180
             // degrees.
             var yValue = Mathf.RoundToInt(transform.eulerAngles.y / 90f);
-            var value = yValue * (float)90;
-            transform.eulerAngles = rot = transform.eulerAngles.WithY(value);
+            transform.eulerAngles = rot = transform.eulerAngles.WithY(yValue * 90f);
         }
 
         public override void Die(GameObject origin)
