@@ -58,7 +58,7 @@ public class CinematicModule : CameraModule
         inCinematicMode = true;
         state = State.Begin;
         // Only the out position is kept here; Update recomputes the point each frame anyway.
-        FindNicePointToMove(zombie.transform, player.transform, out targetCinematicPoint, out var d);
+        FindNicePointToMove(zombie.transform, player.transform, out targetCinematicPoint, out _);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public class CinematicModule : CameraModule
         {
             pFix + p0.right * 4,
             pFix - p0.right * 4,
-        }.OrderBy(vector3 => Vector3.Distance(vector3, transform.position)).ToArray();
+        }.OrderBy(point => Vector3.Distance(point, transform.position)).ToArray();
 
         lookAtPoint = middlePoint + Vector3.up;
         for (int i = 0; i < posAlternatives.Length; i++)
@@ -125,7 +125,7 @@ public class CinematicModule : CameraModule
                                    // circle.
                                    float angle = 0.31415927f * i;
                                    return new Vector3(Mathf.Sin(angle), 0f, Mathf.Cos(angle));
-                               }).OrderBy(vector3 => Vector3.Distance(lookAtPoint + vector3 * 4, transform.position)).ToArray();
+                               }).OrderBy(direction => Vector3.Distance(lookAtPoint + direction * 4, transform.position)).ToArray();
 
 
         for (int i = 0; i < 20; i++)
@@ -159,15 +159,15 @@ public class CinematicModule : CameraModule
         {
             var diff = target - origin;
             var radiansAngle = Mathf.Atan2(diff.x, diff.z);
-            var dirRight = new Vector3(Mathf.Sin(radiansAngle), 0f, Mathf.Cos(radiansAngle));
+            var flatDirection = new Vector3(Mathf.Sin(radiansAngle), 0f, Mathf.Cos(radiansAngle));
 
-            var roatedObject = Quaternion.LookRotation(dirRight);
-            var lookTypeRotation = roatedObject * Quaternion.AngleAxis(-i, new Vector3(1, 0, 0));
-            var dir2 = lookTypeRotation * Vector3.forward;
+            var flatRotation = Quaternion.LookRotation(flatDirection);
+            var tiltedRotation = flatRotation * Quaternion.AngleAxis(-i, new Vector3(1, 0, 0));
+            var tiltedDirection = tiltedRotation * Vector3.forward;
 
-            if (!Physics.Raycast(origin, dir2, maxDistance, LayerMask.GetMask("Wall", "CameraWall")))
+            if (!Physics.Raycast(origin, tiltedDirection, maxDistance, LayerMask.GetMask("Wall", "CameraWall")))
             {
-                goodDirection = dir2;
+                goodDirection = tiltedDirection;
                 return true;
             }
         }

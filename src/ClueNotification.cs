@@ -75,11 +75,11 @@ public class ClueNotification
         var clueCount = GetCurrentClueCountFor(chapterIndex);
         // The first dismissal adds an entry. Later dismissals update it in place, so each chapter
         // has at most one entry.
-        var scoreData = notificationData.FirstOrDefault(s => s.chapterIndex == chapterIndex);
+        var entry = notificationData.FirstOrDefault(s => s.chapterIndex == chapterIndex);
         
-        if(scoreData != null)
+        if(entry != null)
         {
-            scoreData.previousClueCount = clueCount;
+            entry.previousClueCount = clueCount;
         }
         else
         {
@@ -92,8 +92,8 @@ public class ClueNotification
 
     public int GetPreviousClueCountFor(int chapterIndex)
     {
-        var scoreData = notificationData.FirstOrDefault(s => s.chapterIndex == chapterIndex);
-        return scoreData == null ? 0 : scoreData.previousClueCount;
+        var entry = notificationData.FirstOrDefault(s => s.chapterIndex == chapterIndex);
+        return entry == null ? 0 : entry.previousClueCount;
     }
 
     public int GetCurrentClueCountFor(int chapterIndex)

@@ -56,11 +56,11 @@ public class Detector : MonoBehaviour
     /// Directions are tried in array order and the search stops at the first hit, so order sets
     /// priority. An empty array returns null.
     /// </summary>
-    public IEntity GetEntityFromDirections(DirectionToDetect[] direction)
+    public IEntity GetEntityFromDirections(DirectionToDetect[] directions)
     {
         IEntity entity = null;
 
-        foreach (var dir in direction)
+        foreach (var dir in directions)
         {
             entity = GetEntityFromDirection(dir.direction, dir.distance);
 
@@ -71,12 +71,12 @@ public class Detector : MonoBehaviour
         return entity;
     }
 
-    public T GetEntityFromDirections<T>(DirectionToDetect[] direction)
+    public T GetEntityFromDirections<T>(DirectionToDetect[] directions)
         where T : IEntity
     {
         T entity = default;
 
-        foreach (var dir in direction)
+        foreach (var dir in directions)
         {
             entity = GetEntityFromDirection<T>(dir.direction, dir.distance);
 
@@ -103,8 +103,7 @@ public class Detector : MonoBehaviour
         where T : IEntity
     {
         var dir = MiscExtensions.DirectionToRelativeVector3(direction, transform);
-        var hit = GetEntityFromDirection<T>(transform.position, dir, distance);
-        return hit;
+        return GetEntityFromDirection<T>(transform.position, dir, distance);
     }
 
     public IEntity GetEntityFromDirection(Vector3 position, Vector3 direction, float distance = Mathf.Infinity)

@@ -220,7 +220,7 @@ public class DragModule : CameraModule
         var ray = camera.ScreenPointToRay(screenPoint);
         // Layer 9 is raycast first; if nothing is hit, the point is projected at a depth equal to
         // the camera height.
-        if (Physics.Raycast(ray, out var hit, float.PositiveInfinity, 1 << 9))
+        if (Physics.Raycast(ray, out var hit, float.PositiveInfinity, 1 << Layers.tile))
         {
             return hit.point;
         }

@@ -16,7 +16,7 @@ public class EntityDetector : MonoBehaviour
     void Reset()
     {
         // Moved to Ignore Raycast so that this trigger does not block raycasts.
-        this.gameObject.layer = (int) Layers.Ignore_Raycast;
+        this.gameObject.layer = Layers.Ignore_Raycast;
         if (!this.GetComponent<Collider>())
         {
             var boxCollider = gameObject.AddComponent<BoxCollider>();
@@ -37,11 +37,11 @@ public class EntityDetector : MonoBehaviour
     }
     void OnTriggerExit(Collider other)
     {
-        var enemy = other.GetComponent<Entity>();
-        if (enemy != null && entitiesInside.Contains(enemy))
+        var entity = other.GetComponent<Entity>();
+        if (entity != null && entitiesInside.Contains(entity))
         {
-            entitiesInside.Remove(enemy);
-            OnEntityExit?.Invoke(enemy);
+            entitiesInside.Remove(entity);
+            OnEntityExit?.Invoke(entity);
         }
     }
 

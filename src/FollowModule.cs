@@ -173,8 +173,7 @@ public class FollowModule : CameraModule
 
     private Vector2 GetPlayerPointInBounds()
     {
-        var getplayerPosInCameraViewportPosition = Vector3.one - camera.WorldToViewportPoint(player.transform.position);
-        return getplayerPosInCameraViewportPosition;
+        return Vector3.one - camera.WorldToViewportPoint(player.transform.position);
     }
 
     /// <summary>
@@ -183,8 +182,8 @@ public class FollowModule : CameraModule
     /// </summary>
     public Vector3 GetCameraPointToCentralize(Vector3 targetPointToCentralize)
     {
-        var zero = camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, Vector3.Distance(targetPointToCentralize, camera.transform.position)));
-        Vector3 diff = (targetPointToCentralize) - zero;
+        var viewportCenterPoint = camera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, Vector3.Distance(targetPointToCentralize, camera.transform.position)));
+        Vector3 diff = (targetPointToCentralize) - viewportCenterPoint;
         diff.y = 0;
         return camera.transform.position + diff;
     }
@@ -264,7 +263,7 @@ public class FollowModule : CameraModule
 
         // This holds half the frustum width. With a 60 degree field of view, a height of 12 and a
         // 16:9 aspect, the height is about 13.9, the width 24.6 and this 12.3.
-        float frustumHeightHalved = (frustumWidth / 2);
+        float frustumWidthHalved = (frustumWidth / 2);
 
         var start = camLimiter.bounds.min;
         var end = camLimiter.bounds.max;
@@ -272,7 +271,7 @@ public class FollowModule : CameraModule
         // Z gets a one-sided margin of the full frustum height at the near edge and none at the
         // far edge.
         var clampedCameraPosition = new Vector3(
-            Mathf.Clamp(curPos.x, start.x + frustumHeightHalved, end.x - frustumHeightHalved),
+            Mathf.Clamp(curPos.x, start.x + frustumWidthHalved, end.x - frustumWidthHalved),
             curPos.y,
             Mathf.Clamp(curPos.z, start.z + frustumHeight, end.z));
 

@@ -469,8 +469,7 @@ public class GameManager : MonoBehaviour, IGameManager
 
     private static ValueDropdownList<int> GetStages()
     {
-        var list = new ValueDropdownList<int>();
-        return list;
+        return new ValueDropdownList<int>();
     }
 
     private static string[] GetStagesByName()

@@ -69,7 +69,7 @@ public class GenericInteractableTrigger : MonoBehaviour, Interactables.IInteract
     /// </summary>
     private void Reset()
     {
-        gameObject.layer = 10;
+        gameObject.layer = Layers.interactable;
     }
     
     [Button]
