@@ -35,19 +35,19 @@ public class AvailableCluesMenu : Menu<AvailableCluesMenu>
     [Inject]
     private Inventory inventory;
 
-    private List<Canvas> fuck;
+    private List<Canvas> canvases;
 
     [CanBeNull]
     private Canvas currentCanvas;
 
-    private int fuckIndex;
+    private int canvasIndex;
 
     private void Start()
     {
         BindButtons();
         // Each stage value names a canvas under Resources/Loadscreen; every copy starts hidden at
         // alpha 0.
-        fuck = new List<Canvas>();
+        canvases = new List<Canvas>();
 
         var cluesStages = SceneLoader.GetAllTutorialsToLoad();
 
@@ -64,11 +64,11 @@ public class AvailableCluesMenu : Menu<AvailableCluesMenu>
                 group = canvas.gameObject.AddComponent<CanvasGroup>();
 
             group.alpha = 0;
-            fuck.Add(canvas);
+            canvases.Add(canvas);
         }
 
-        // Needs at least one stage, or fuck[0] throws.
-        currentCanvas = fuck[0];
+        // Needs at least one stage, or canvases[0] throws.
+        currentCanvas = canvases[0];
         // currentCanvas already points to this canvas, so the same canvas gets both fades.
         Show(currentCanvas);
     }
@@ -84,23 +84,23 @@ public class AvailableCluesMenu : Menu<AvailableCluesMenu>
     public void Previous()
     {
         // Wraps to the last page: with 4 pages, going back from 0 gives 3.
-        if(--fuckIndex < 0)
+        if(--canvasIndex < 0)
         {
-            fuckIndex = fuck.Count - 1;
+            canvasIndex = canvases.Count - 1;
         }
 
-        Show(fuck[fuckIndex]);
+        Show(canvases[canvasIndex]);
     }
 
     [Button]
     public void Next()
     {
-        if(++fuckIndex >= fuck.Count)
+        if(++canvasIndex >= canvases.Count)
         {
-            fuckIndex = 0;
+            canvasIndex = 0;
         }
 
-        Show(fuck[fuckIndex]);
+        Show(canvases[canvasIndex]);
     }
 
     protected override void OnDestroy()
