@@ -1,28 +1,29 @@
 namespace SdkIntegration.Store
 {
     /// <summary>
-    /// A completed store purchase as passed to OnPurchaseSuccess listeners.
+    /// Raised with the bought product when a purchase succeeds.
     /// </summary>
-    public struct MyProduct
+    public delegate void PurchaseDelegate(MyProduct myProduct);
+    
+    /// <summary>
+    /// Store purchases by real money and by coins; GetItemPrice takes a product id such as those in
+    /// StoreKeys.
+    /// </summary>
+    public interface IStore
     {
-        public string id;
+        event PurchaseDelegate OnPurchaseSuccess;
+        bool isReadyToShowPromotion { get; }
+        void BuyPack1000Coins();
+        void BuyPack3000Coins();
+        void BuyPack5000Coins();
+        void BuyUnlimitedLives();
+        void RestorePurchases();
+        decimal GetItemPrice(string itemID);
         /// <summary>
-        /// Price of one unit in currencyCode; the total is unitPrice times quantity.
+        /// Coin purchases take the amount and its coin price.
         /// </summary>
-        public double unitPrice;
-        public int quantity;
-        public string currencyCode;
-        public string transactionId;
-        public string receipt;
-
-        public MyProduct(string id, double unitPrice, int quantity, string currencyCode, string transactionId, string receipt)
-        {
-            this.id = id;
-            this.unitPrice = unitPrice;
-            this.quantity = quantity;
-            this.currencyCode = currencyCode;
-            this.transactionId = transactionId;
-            this.receipt = receipt;
-        }
+        void BuyLifeWithCoins(int lifes, int coins);
+        void BuyAmmoWithCoins(int amount, int price);
+        void BuyItem(string productID);
     }
 }
