@@ -31,7 +31,7 @@ public class
     AudioClip[] fullBreakClip = default;
 
     [SerializeField]
-    [Range(0, 2)]
+    [Range(0, maxBreakSteps)]
     [OnValueChanged(nameof(UpdateSimpleBreakSprites))]
     int m_breakSteps = 0;
     public int breakSteps {

@@ -81,16 +81,13 @@ public class CinematicModule : CameraModule
     /// </summary>
     private void FindNicePointToMove(Transform zombieTransform, Transform playerTransform, out Vector3 worldPoint, out Vector3 lookAtPoint)
     {
-        var p0 = zombieTransform;
-        var p1 = playerTransform;
-
-        var middlePoint = (p0.position + p1.position) / 2;
+        var middlePoint = (zombieTransform.position + playerTransform.position) / 2;
         var pFix = middlePoint + Vector3.up * 4;
 
         var posAlternatives = new[]
         {
-            pFix + p0.right * 4,
-            pFix - p0.right * 4,
+            pFix + zombieTransform.right * 4,
+            pFix - zombieTransform.right * 4,
         }.OrderBy(point => Vector3.Distance(point, transform.position)).ToArray();
 
         lookAtPoint = middlePoint + Vector3.up;

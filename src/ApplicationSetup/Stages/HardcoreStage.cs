@@ -16,8 +16,7 @@ namespace ApplicationSetup.Stages
 
 		private static ValueDropdownList<int> StageToBuildIndex()
 		{
-			ValueDropdownList<int> result = new ValueDropdownList<int>();
-			return result;
+			return new ValueDropdownList<int>();
 		}
 
 		public HardcoreMode.HardcoreScoreData? GetScoreData(Inventory inventory)

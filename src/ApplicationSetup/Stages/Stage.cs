@@ -30,8 +30,7 @@ namespace ApplicationSetup.Stages
 
 		private static ValueDropdownList<int> StageToBuildIndex()
 		{
-			ValueDropdownList<int> result = new ValueDropdownList<int>();
-			return result;
+			return new ValueDropdownList<int>();
 		}
 	}
 }

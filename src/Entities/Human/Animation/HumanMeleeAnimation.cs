@@ -185,8 +185,7 @@ namespace Entities.Human.Animation
         [DisableInEditorMode]
         public void OnIdleVariation()
         {
-            var max = idleMaxIndex;
-            var randomIndex = UnityEngine.Random.Range(0, max);
+            var randomIndex = UnityEngine.Random.Range(0, idleMaxIndex);
             OnIdleVariation(randomIndex);
         }
 
